@@ -16,11 +16,12 @@ public class ActivePopup : SingletonMonoBehaviour<ActivePopup> {
 	/// </summary>
 	void Start() {
 		defPos = transform.localPosition;
+		HyperCasual.User.AchievementManager.Instance.OnAchieved += OpenAchievePopup;
 		gameObject.SetActive(false);
 	}
 
 	// 获得成就道具时的弹窗
-	public void OpenAchievePopup(User.AchievementSystem.Achievement achievement) {
+	public void OpenAchievePopup(HyperCasual.User.AchievementSystem.Achievement achievement) {
 
 		if (!this.enabled) {
 			// 如果脚本被禁用，则不执行打开操作

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HyperCasual.Animations;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using HyperCasual;
 using HyperCasual.StageSystem;
 using HyperCasual.Storages;
+using HyperCasual.User;
 using UniRx;
 using UnityEngine;
 
@@ -179,6 +180,13 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager> {
             RPkillPerOneGame.Value ++;
             RPTotalKillCount.Value ++;
         };
+
+        // Each record feeds the achievements that name it as their progress source.
+        OnUpdateTotalKill.Subscribe(v => AchievementManager.Instance.Report(nameof(OnUpdateTotalKill), v));
+        OnUpdateKillPerOneGame.Subscribe(v => AchievementManager.Instance.Report(nameof(OnUpdateKillPerOneGame), v));
+        OnUpdateTopCount.Subscribe(v => AchievementManager.Instance.Report(nameof(OnUpdateTopCount), v));
+        OnUpdateMaxSnowballSizeRate.Subscribe(v => AchievementManager.Instance.Report(nameof(OnUpdateMaxSnowballSizeRate), v));
+        OnUpdateRank.Subscribe(v => AchievementManager.Instance.Report(nameof(OnUpdateRank), v));
     }
 
     public void AddPlayerToOrder(BallHolderController player)

@@ -77,7 +77,7 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager> {
         // Registration must come before the fetch so the attributed fields in this scene receive
         // the fetched values.
         RemoteConfigManager.Instance.RegisterRemoteConfigValuesInCurrentScene();
-        RemoteConfigManager.Instance.FetchAsyncAndActivateFetched(activateSucceeded: null)
+        RemoteConfigManager.Instance.FetchAsyncAndActivateFetched(activated: null)
             .ContinueWith(_ => {
                 // Set on completion whether or not activation succeeded; failed fetches leave the
                 // field defaults in place.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using System;
+using HyperCasual;
 
 public class StateManager : SingletonMonoBehaviour<StateManager>
 {

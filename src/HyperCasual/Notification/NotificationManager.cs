@@ -149,12 +149,17 @@ namespace HyperCasual.Notification
                 Debug.LogWarning("Not requested notification permission yet.");
                 return;
             }
+            for (var i = 0; i < repeatCount; i++)
+            {
+                Device.NotificationCenter.Schedule(title, body, time.Add(TimeSpan.FromTicks(repeatInterval.Ticks * i)));
+            }
         }
         //--------------------------------
         //通知の解除
         //--------------------------------
         public void ResetLocalNotifications()
         {
+            Device.NotificationCenter.CancelAll();
         }
 
         bool IInitializable.IsInitialized

@@ -463,11 +463,11 @@ namespace HyperCasual.Notification
                 }
                 if (n.RepeatCount == 1)
                 {
-                    NotificationManager.Instance.ScheduleLocalNotifications(n.Title, n.Body, n.Schedule, n.RepeatCount, n.RepeatInterval, n.Badge);
+                    NotificationManager.Instance.ScheduleLocalNotification(n.Title, n.Body, n.Schedule, n.Badge);
                 }
 				else
 				{
-					NotificationManager.Instance.ScheduleLocalNotification(n.Title, n.Body, n.Schedule, n.Badge);
+					NotificationManager.Instance.ScheduleLocalNotifications(n.Title, n.Body, n.Schedule, n.RepeatCount, n.RepeatInterval, n.Badge);
 				}
                 count++;
             }

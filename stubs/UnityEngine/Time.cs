@@ -1,0 +1,39 @@
+// Stand-in for UnityEngine.Time and Screen: simulated time advanced by Engine.Step (frames of 1/60 s), a 1080x1920 portrait screen.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time => (float)Engine.time;
+
+        public static float unscaledTime => (float)Engine.unscaledTime;
+
+        public static float deltaTime => Engine.deltaTime;
+
+        public static float unscaledDeltaTime => Engine.FrameTime;
+
+        public static float fixedDeltaTime => Engine.FixedStep;
+
+        public static int frameCount => Engine.Frame;
+
+        public static float timeScale
+        {
+            get => Engine.timeScale;
+            set => Engine.timeScale = value;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width => 1080;
+
+        public static int height => 1920;
+
+        public static ScreenOrientation orientation => ScreenOrientation.Portrait;
+    }
+
+    public enum ScreenOrientation
+    {
+        Portrait = 1,
+        AutoRotation = 5
+    }
+}
