@@ -206,7 +206,7 @@ public class RouletteUI : MonoBehaviour
         RewardViewIcon.sprite = reward.icon;
         RewardViewIcon.gameObject.SetActive(false);
         // Adds a space only when subText is present, so an empty subText leaves no leading space.
-        RewardViewName.text = reward.subText + (string.IsNullOrEmpty(reward.subText) ? string.Empty : " ") + reward.text;
+        RewardViewName.text = LangLocalizer.Loc(reward.subText) + (string.IsNullOrEmpty(reward.subText) ? string.Empty : " ") + LangLocalizer.Loc(reward.text);
         RewardViewBase.gameObject.SetActive(true);
         RewardViewBase.localScale = Vector3.zero;
         RewardViewBase.DOScale(Vector3.one, 0.7f).SetEase(Ease.OutBack);

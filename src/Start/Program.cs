@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using HyperCasual;
 using HyperCasual.Ads;
 using HyperCasual.Analytics;
 using HyperCasual.Consent;
@@ -14,6 +13,7 @@ using HyperCasual.Store.Rate;
 using HyperCasual.User;
 using HyperCasual.Vibration;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using static SceneBuilder;
 
 /// <summary>The host's part: the settings assets, the scene, then the console (README).</summary>
@@ -27,8 +27,7 @@ public static class Program
     {
         var options = args.Select(a => a.TrimStart('-')).ToList();
 
-        var ads = Asset<AdManager>();
-        New(ads, "adIdsForAndroid", "BannerId", "android-banner", "InterstitialId", "android-interstitial", "RewardedVideoId", "android-rewarded");
+        New(Asset<AdManager>(), "adIdsForAndroid", "BannerId", "android-banner", "InterstitialId", "android-interstitial", "RewardedVideoId", "android-rewarded");
         Asset<ConsentManager>("consentDialogPrefab", SceneUI.ConsentDialogPrefab());
         Asset<NotificationManager>("setsCallbacksOnInit", true);
         Asset<ReengagementNotificationManager>("defaultReengagementRemoteConfigJson", ReengagementJson);
@@ -69,6 +68,8 @@ public static class Program
         Engine.RunBeforeSceneLoad(typeof(Program).Assembly);
         SceneWorld.Build(options.Contains("simulate"));
         SceneUI.Build();
+        // A screen-space canvas sits at the screen's centre in world space (pixels as units), far from the field's physics.
+        SceneManager.GetActiveScene().GetRootGameObjects().First(g => g.name == "Canvas").transform.position = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
         if (options.Contains("skin-selector"))
         {
             SceneUI.BuildSkinSelector();
@@ -111,8 +112,9 @@ public static class Program
         foreach (var p in rule.ActiveEnemies.Prepend(rule.Player))
         {
             var at = p.transform.position;
-            yield return string.Format(CultureInfo.InvariantCulture, "player {0}: {1} at ({2:F1}, {3:F1}, {4:F1}) scale {5:F1} ball {6:F2} kills {7} lives {8} skin {9}",
-                p.PlayerName, p.isDead ? "dead" : "alive", at.x, at.y, at.z, p.transform.localScale.x, p.heldBall?.Size ?? 0f, p.killCount, p.LifeCount, SkinOf(p));
+            yield return string.Format(CultureInfo.InvariantCulture, "player {0}: {1} at ({2:F1}, {3:F1}, {4:F1}) scale {5:F1} ball {6:F2} kills {7} lives {8} skin {9}{10}{11}",
+                p.PlayerName, p.isDead ? "dead" : "alive", at.x, at.y, at.z, p.transform.localScale.x, p.heldBall?.Size ?? 0f, p.killCount, p.LifeCount, SkinOf(p),
+                p.GetComponentInChildren<CrownMover>() ? " crown" : "", p.GetComponentInChildren<RescueArm>() ? " rescue arm" : "");
         }
         if (SceneWorld.TitleScene.activeInHierarchy)
         {

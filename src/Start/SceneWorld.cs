@@ -6,8 +6,6 @@ using static SceneBuilder;
 public static class SceneWorld
 {
     public static BallHolderController Player;
-    public static ISnowBallInput PlayerInput;
-    public static SwipeController Swipe;
     public static Camera MainCamera;
     public static GameObject TitleScene;
     public static Transform TitleSkinViewer;
@@ -75,13 +73,15 @@ public static class SceneWorld
 
         // The player: swipe (or the simulator's device) as input.
         var player = Character(Obj("Player"));
-        Swipe = Add<SwipeController>(player.gameObject);
-        PlayerInput = simulate ? Add<DebugAIController>(player.gameObject) : Swipe;
-        Set(player, "input", PlayerInput, "snowBallPrefab", ball);
+        var swipe = Add<SwipeController>(player.gameObject);
+        Set(player, "input", simulate ? Add<DebugAIController>(player.gameObject) : swipe, "snowBallPrefab", ball);
         var playerState = Add<PlayerStateController>(player.gameObject);
         Add<ShootController>(player.gameObject);
-        Add<CrownMover>(Obj("Crown", player.transform)).transform.localPosition = new Vector3(0f, 1.6f, 0f);
-        Add<InputDirector>(Obj("InputDirector", player.transform), "target", player.transform, "input", Swipe);
+        var crown = Obj("Crown", player.transform);
+        crown.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        Renderer(crown, new Color(1f, 0.8f, 0.1f, 1f));
+        Add<CrownMover>(crown);
+        Add<InputDirector>(Obj("InputDirector", player.transform), "target", player.transform, "input", swipe);
         Player = player;
 
         var enemy = Character(Engine.Prefab("Enemy"));

@@ -117,9 +117,11 @@ namespace UnityEngine
             {
                 case null:
                 case string _:
-                case Delegate _:
                 case ValueType _:
                     return value;
+                case Delegate d:
+                    // A listener bound to a component inside the copied hierarchy calls the copy, as a persistent listener does.
+                    return d.Target is Object t && map.TryGetValue(t, out var target) ? Delegate.CreateDelegate(d.GetType(), target, d.Method) : d;
                 case Object o:
                     return map.TryGetValue(o, out var inside) ? inside : o;
                 case Array array:

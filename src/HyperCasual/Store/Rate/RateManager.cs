@@ -1,6 +1,5 @@
 using System;
 using HyperCasual.Analytics;
-using HyperCasual.Storages;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,7 +8,6 @@ namespace HyperCasual.Store.Rate
     /// <summary>
     /// Asks the player for a score of 1 to 5 (the buttons "RateScore1".."RateScore5") under the
     /// rate.question text. The score is sent as PostRateScoreKey; 4 or more opens the store page.
-    /// A player who has given a score is not asked again.
     /// </summary>
     public class RateManager : SettingsObject<RateManager>
     {
@@ -18,7 +16,6 @@ namespace HyperCasual.Store.Rate
         //--------------------------------
         private const int MaxScore = 5;
         private const int MinScoreToOpenStore = 4;
-        private const string RatedKey = "rated";
 
         //--------------------------------
         //実行時に使用する値
@@ -26,11 +23,9 @@ namespace HyperCasual.Store.Rate
         [NonSerialized]
         private GameObject dialog;
 
-        private static KeyValueStore Storage { get { return KeyValueStore.Get("RateManager"); } }
-
         public void ShowRateDialog()
         {
-            if (dialog != null || Storage.HasKey(RatedKey))
+            if (dialog != null)
             {
                 return;
             }
@@ -44,7 +39,6 @@ namespace HyperCasual.Store.Rate
 
         private void OnRate(int score)
         {
-            Storage.Set(RatedKey, score);
             AnalyticsManager.Instance.SendEvent(DefaultEventKeys.PostRateScoreKey, score);
 
             Destroy(dialog);
