@@ -97,11 +97,11 @@ public static class SceneUI
         Add<RankGauge>(rank, "rankIcon", Obj("RankIcon", rank.transform).AddComponent<Image>(), "gauge", Obj("Gauge", rank.transform).AddComponent<Image>(),
             "nowExpText", Text("RankExp", rank.transform), "requreExpText", Text("RankExpRequired", rank.transform));
 
-        // Result: the finishing order (winner's layout) or who killed the player (kill camera), exp, kills and the buttons.
+        // Result: the place (winner's layout) or who killed the player (kill camera), the finishing order, exp, kills and the buttons.
         var result = Obj("ResultUI", canvas);
         var top = Obj("TopLayout", result.transform);
         var killCam = Obj("KillCamLayout", result.transform);
-        var orders = Obj("Orders", top.transform);
+        var orders = Obj("Orders", result.transform);
         var row = Engine.Prefab("Order");
         var roulette = Button("RouletteButton", result.transform);
         var next = Button("ContinueButton", result.transform);
@@ -110,7 +110,7 @@ public static class SceneUI
             "orderItemPrefab", Add<Order>(row, "BaseImageForPlayer", new Sprite("order_player"), "BaseImageForEnemy", new Sprite("order_enemy"), "Base", row.AddComponent<Image>(),
                 "orderText", Text("RowPlace", row.transform), "rankIcon", Obj("RowRankIcon", row.transform).AddComponent<Image>(),
                 "playerName", Text("RowName", row.transform), "expText", Text("RowExp", row.transform)),
-            "OrderHeaderBase", Obj("PlaceHeader", result.transform).AddComponent<Image>(), "OrderHeaderText", Text("Place", result.transform),
+            "OrderHeaderBase", Obj("PlaceHeader", top.transform).AddComponent<Image>(), "OrderHeaderText", Text("Place", top.transform),
             "ExpText", Text("Exp", result.transform), "KillCount", Text("Kills", result.transform), "PlayerKillerName", Text("KilledBy", killCam.transform),
             "HeaderImageTop3", new Sprite("header_top3"), "HeaderImageUnder4", new Sprite("header_under4"), "ExpStarPrefab", Add<StarAnimation>(Engine.Prefab("ExpStar")),
             "RewardRouletteButton", roulette, "ContinueButton", next, "RouletteButotnIcon", Obj("RouletteIcon", roulette.transform),

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using HyperCasual.Analytics;
 using System.Linq;
 using HyperCasual.Ads;
 using HyperCasual.Conditions;
@@ -63,12 +65,23 @@ public class AdRuleTests : RuleTests
         Assert.Single(Engine.FindAll<ConsentDialog>(), d => d.AcceptButton.isActiveAndEnabled);
     }
 
+    static bool AnalyticsSends()
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        AnalyticsManager.Instance.SendEvent(new EventKey("rule_event"));
+        Console.SetOut(console);
+        return output.ToString().Contains("rule_event");
+    }
+
     [Fact]
     public void ConsentOutsideTheSensitiveRegionNeedsNoDialog()
     {
         var consent = Consent("en_US");
         Assert.True(consent.IsDecided);
         Assert.Empty(Engine.FindAll<ConsentDialog>());
+        Assert.True(AnalyticsSends());
     }
 
     [Fact]
@@ -81,6 +94,7 @@ public class AdRuleTests : RuleTests
         Engine.Run(1f);
         Assert.True(consent.IsDecided);
         Assert.Empty(Engine.FindAll<ConsentDialog>());
+        Assert.True(AnalyticsSends());
     }
 
     [Fact]

@@ -218,7 +218,7 @@ namespace HyperCasual.Notification
                 {
                     var parsedTimeSpan = UnityTimeSpan.Zero;
                     // A negative delay is rejected. An empty delay leaves _delay at zero.
-                    if (!UnityTimeSpan.TryParse(delay, out parsedTimeSpan) || (parsedTimeSpan.Value < -1e9f))
+                    if (!UnityTimeSpan.TryParse(delay, out parsedTimeSpan) || (parsedTimeSpan.Value < 0f))
                     {
                         Debug.LogWarning("Fail to parse delay for " + delay);
                         return false;
