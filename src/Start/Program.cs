@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using HyperCasual.Ads;
 using HyperCasual.Analytics;
 using HyperCasual.Consent;
@@ -13,7 +14,6 @@ using HyperCasual.Store.Rate;
 using HyperCasual.User;
 using HyperCasual.Vibration;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using static SceneBuilder;
 
 /// <summary>The host's part: the settings assets, the scene, then the console (README).</summary>
@@ -24,6 +24,20 @@ public static class Program
         + "{\"title\":\"New day\",\"body\":\"A new day, a new match.\",\"delay\":\"1d\",\"time\":\"19:00\",\"repeat\":\"1x3\"}]}";
 
     public static void Main(string[] args)
+    {
+        // The game's texts and numbers do not follow LANG's number format; task continuations (remote config) run on the loop, as on the engine's main thread.
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        new Task(() => Start(args)).RunSynchronously(new LoopScheduler());
+    }
+
+    class LoopScheduler : TaskScheduler
+    {
+        protected override void QueueTask(Task task) => Engine.Post(() => TryExecuteTask(task));
+        protected override bool TryExecuteTaskInline(Task task, bool queued) => TryExecuteTask(task);
+        protected override IEnumerable<Task> GetScheduledTasks() => null;
+    }
+
+    static void Start(string[] args)
     {
         var options = args.Select(a => a.TrimStart('-')).ToList();
 
@@ -68,8 +82,6 @@ public static class Program
         Engine.RunBeforeSceneLoad(typeof(Program).Assembly);
         SceneWorld.Build(options.Contains("simulate"));
         SceneUI.Build();
-        // A screen-space canvas sits at the screen's centre in world space (pixels as units), far from the field's physics.
-        SceneManager.GetActiveScene().GetRootGameObjects().First(g => g.name == "Canvas").transform.position = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
         if (options.Contains("skin-selector"))
         {
             SceneUI.BuildSkinSelector();

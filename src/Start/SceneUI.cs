@@ -11,8 +11,28 @@ public static class SceneUI
 {
     public static void Build()
     {
+        // A screen-space canvas: its centre at the screen's centre, in pixels.
         var canvas = Obj("Canvas").transform;
+        canvas.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         var player = SceneWorld.Player;
+
+        // Skins (before the title, so it counts the new skins before the title shows its badge): a page per skin (child 0: its
+        // new-skin badge), the colour buttons, the achievement gauge, select and cancel.
+        var skinRoot = Obj("SkinUI", canvas);
+        var wrap = Obj("Wrap", skinRoot.transform).transform;
+        var pages = Obj("Pages", wrap);
+        var page = Engine.Prefab("SkinPage");
+        Text("NewSkin", page.transform, "NEW");
+        var gauge = Obj("AchievementGauge", wrap);
+        var select = Button("SelectButton", wrap);
+        var cancel = Button("CancelButton", wrap);
+        var skinUI = Add<SkinUI>(skinRoot, "scrollSnap", Add<ScrollSnap>(Obj("Scroll", wrap), "content", pages), "wrap", wrap, "SkinSelectorBase", pages,
+            "SkinSelectButtonPrefab", page, "ColorSelectorBase", Obj("Colors", wrap), "ColorSelectButtonPrefab", Effect<EffectButton>(Engine.Prefab("ColorButton")),
+            "achievementGauge", Add<AchievementGauge>(gauge, "label", Text("Achievement", gauge.transform), "progressText", Text("AchievementProgress", gauge.transform),
+                "gauge", Obj("Gauge", gauge.transform).AddComponent<Image>()),
+            "SelectSkinButton", select, "textSelectButton", Text("SelectButtonText", select.transform));
+        select.onClick.AddListener(skinUI.OnClickSelectSekinButton);
+        cancel.onClick.AddListener(skinUI.OnClickCancelButton);
 
         // Title: the name field, start, skins (with the new-skin badge), settings and the free life saver.
         var blind = Obj("Blind", canvas).AddComponent<Image>();
@@ -42,23 +62,6 @@ public static class SceneUI
         }
         Add<SettingUI>(setting.gameObject, "BackButton", Button("BackButton", setting), "VibrationButton", Toggle("VibrationButton", setting, "Vibration", "ON", "OFF"),
             "QualityTab", Add<ButtonTabController>(quality, "buttons", tabs));
-
-        // Skins: a page per skin (child 0: its new-skin badge), the colour buttons, the achievement gauge, select and cancel.
-        var skinRoot = Obj("SkinUI", canvas);
-        var wrap = Obj("Wrap", skinRoot.transform).transform;
-        var pages = Obj("Pages", wrap);
-        var page = Engine.Prefab("SkinPage");
-        Text("NewSkin", page.transform, "NEW");
-        var gauge = Obj("AchievementGauge", wrap);
-        var select = Button("SelectButton", wrap);
-        var cancel = Button("CancelButton", wrap);
-        var skinUI = Add<SkinUI>(skinRoot, "scrollSnap", Add<ScrollSnap>(Obj("Scroll", wrap), "content", pages), "wrap", wrap, "SkinSelectorBase", pages,
-            "SkinSelectButtonPrefab", page, "ColorSelectorBase", Obj("Colors", wrap), "ColorSelectButtonPrefab", Effect<EffectButton>(Engine.Prefab("ColorButton")),
-            "achievementGauge", Add<AchievementGauge>(gauge, "label", Text("Achievement", gauge.transform), "progressText", Text("AchievementProgress", gauge.transform),
-                "gauge", Obj("Gauge", gauge.transform).AddComponent<Image>()),
-            "SelectSkinButton", select, "textSelectButton", Text("SelectButtonText", select.transform));
-        select.onClick.AddListener(skinUI.OnClickSelectSekinButton);
-        cancel.onClick.AddListener(skinUI.OnClickCancelButton);
 
         // Matching: a card per entrant (its first Image is the rank icon) and a "joined" line each.
         var matching = Obj("MatchingUI", canvas);

@@ -53,7 +53,8 @@ namespace UnityEngine
                     Engine.Run(Number(parts[1]));
                     break;
                 case "tap":
-                    var button = Active<Button>(parts[1]);
+                    // "tap NAME N" taps the Nth of several active buttons that share a name (copies made at run time).
+                    var button = Shown<Button>().Where(c => c.gameObject.name == parts[1]).Skip(parts.Length > 2 ? (int)Number(parts[2]) - 1 : 0).FirstOrDefault();
                     if (button == null)
                     {
                         output.WriteLine("error: no active button " + parts[1]);

@@ -1,0 +1,207 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>One test per job of the start issue, played through the console of the built start.</summary>
+public class JobTests
+{
+    /// <summary>Starts a match and runs the player off the field's edge (held swipe), then waits for the result.</summary>
+    const string Lose = "wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 10;release;wait 4";
+
+    static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line));
+
+    [Fact]
+    public void ConsentInTheEeaWaitsForAcceptAndIsKept()
+    {
+        var game = new GameProcess();
+        game.Env["LANG"] = "de_DE.UTF-8";
+        string first = game.Run("wait 3;screen;tap AcceptButton;wait 1");
+        string before = first.Substring(0, first.IndexOf("state:"));
+        Assert.Contains("button AcceptButton", first);
+        Assert.DoesNotContain("MoPub: InitializeSdk", before);
+        Assert.Contains("Analytics: ad_banner_show", first.Substring(first.IndexOf("state:")));
+        string again = game.Run("wait 3;screen");
+        Assert.DoesNotContain("button AcceptButton", again);
+        Assert.Contains("MoPub: InitializeSdk", again);
+    }
+
+    [Fact]
+    public void NicknameIsSentAndKept()
+    {
+        var game = new GameProcess();
+        Assert.Contains("Analytics: name_collection player_name=Bob", game.Run("wait 3;type PlayerNameField Bob;wait 1"));
+        Assert.Contains("input PlayerNameField: Bob", game.Run("wait 3;screen"));
+    }
+
+    [Fact]
+    public void SettingsToggleVibrationPickQualityAndGoBack()
+    {
+        var game = new GameProcess();
+        string output = game.Run("wait 3;tap SettingButton;wait 1;tap VibrationButton;tap QualityHigh;wait 1;screen;tap BackButton;wait 1;screen");
+        Assert.Contains("text Vibration: OFF", output);
+        Assert.Contains("text Quality: High", output);
+        Assert.Contains("state: Title", output.Substring(output.LastIndexOf("state:")));
+        Assert.Contains("text Vibration: OFF", game.Run("wait 3;tap SettingButton;wait 1;screen"));
+    }
+
+    [Fact]
+    public void SkinPagesShowTheLockedSkinsAchievement()
+    {
+        string output = new GameProcess().Run("wait 3;tap SkinButton;wait 1;screen;swipe -600 0 0.3;release;wait 1;screen;tap CancelButton;wait 1;screen");
+        string[] screens = output.Split("state:");
+        Assert.Contains("button SelectButton", screens[1]);
+        Assert.Contains("text Achievement: Play again tomorrow", screens[2]);
+        Assert.Contains("text AchievementProgress: 1/2", screens[2]);
+        Assert.DoesNotContain("button SelectButton", screens[2]);
+        Assert.StartsWith(" Title", screens[3]);
+    }
+
+    [Fact]
+    public void AnAchievementUnlocksItsSkinWhichCanBeSelected()
+    {
+        var game = new GameProcess();
+        game.Run("wait 3");
+        // A day passes: the last login is moved back one day.
+        string path = Path.Combine(game.DataDir, "KeyValueStore", "UserDataManager.json");
+        string data = File.ReadAllText(path);
+        int day = int.Parse(Regex.Match(data, "\"lastLoginDay\",\"value\":\"(\\d+)\"").Groups[1].Value);
+        File.WriteAllText(path, data.Replace(day.ToString(), (day - 1).ToString()));
+        string output = game.Run("wait 3;tap SkinButton;wait 1;swipe -600 0 0.3;release;wait 1;screen;tap SelectButton;wait 1;screen");
+        Assert.Contains("Analytics: unlock_achievement achievement_id=LoginTomorrow", output);
+        Assert.Contains("text NewSkin: NEW", output);
+        Assert.Contains("Analytics: skin_change skin_id=Penguin", output);
+        Assert.Matches("title preview: Penguin", output);
+        Assert.Matches("player .*skin Penguin", game.Run("wait 3;screen"));
+    }
+
+    [Fact]
+    public void FreeLifeSaverLiftsTheFallingPlayerBack()
+    {
+        string output = new GameProcess().Run("wait 3;tap LifeSaverButton;wait 1;screen;tap StartButton;wait 9;swipe 0 -600 0.5;wait 7;release;wait 1;screen");
+        Assert.Contains("Analytics: ad_reward_end ad_key=extend_life", output);
+        string[] screens = output.Split("state:");
+        Assert.DoesNotContain("button LifeSaverButton", screens[1]);
+        Assert.StartsWith(" Game", screens[2]);
+        Assert.Matches("player Player \\d+: alive .* lives 0", screens[2]);
+    }
+
+    [Fact]
+    public void AMatchGoesFromMatchingToGameAndTheBallGrowsAndIsThrown()
+    {
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 5.5;screen;wait 3.5;screen;swipe 0 -300 0.5;wait 0.3;screen;release;screen");
+        string[] screens = output.Split("state:");
+        Assert.StartsWith(" Matching", screens[1]);
+        Assert.Equal(8, Count(screens[1], "text Joined(Clone):"));
+        Assert.StartsWith(" Game", screens[2]);
+        Assert.Equal(8, Count(screens[2], "text PlayerName:"));
+        Assert.Equal(7, Count(screens[2], "text Guide:"));
+        Assert.Contains("text KillCount: Kill:0", screens[2]);
+        float Ball(string screen) => float.Parse(Regex.Match(screen, "player Player \\d+: .* ball ([\\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        Assert.True(Ball(screens[3]) > Ball(screens[2]) + 0.2f, "the ball grows while rolling");
+        Assert.True(Ball(screens[4]) < Ball(screens[3]), "release throws the ball");
+    }
+
+    [Fact]
+    public void FallingLosesAndShowsTheResult()
+    {
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 10;screen");
+        Assert.Contains("Analytics: stage_end level_name=0 success=0", output);
+        Assert.Contains("state: Result", output);
+        Assert.Matches("player Player \\d+: dead", output);
+    }
+
+    [Fact]
+    public void ResultDoubleExpThenContinueToTheTitle()
+    {
+        string output = new GameProcess().Run(Lose + ";screen;tap DoubleExpButton;wait 2;screen;tap ContinueButton;wait 2;screen");
+        string[] screens = output.Split("state:");
+        int exp = int.Parse(Regex.Match(screens[1], "text Exp: \\+(\\d+)\n").Groups[1].Value);
+        Assert.Contains("text RowPlace: 8th", screens[1]);
+        Assert.Contains("Analytics: ad_reward_end ad_key=double_exp", output);
+        Assert.Contains("text Exp: +" + (2 * exp) + "exp", screens[2]);
+        Assert.StartsWith(" Title", screens[3]);
+    }
+
+    [Fact]
+    public void RouletteSpinsGrantsAndNoThanksGoesToTheTitle()
+    {
+        string output = new GameProcess().Run(Lose + ";tap RouletteButton;wait 1;tap SpinButton;wait 12;screen;tap NoThanksButton;wait 2;screen");
+        string[] screens = output.Split("state:");
+        Assert.Contains("Analytics: ad_reward_end ad_key=spin_roulette", output);
+        Assert.Matches("roulette add (life|exp)", output);
+        Assert.Contains("text RewardName:", screens[1]);
+        Assert.Contains("button RespinButton", screens[1]);
+        Assert.StartsWith(" Title", screens[2]);
+    }
+
+    [Fact]
+    public void RankUpPopupAfterTheFirstPlayAndOkClosesIt()
+    {
+        string output = new GameProcess().Run(Lose + ";tap ContinueButton;wait 2;screen;tap OKButton;wait 2;screen");
+        string[] screens = output.Split("state:");
+        Assert.Contains("text RankUpHeader: Rank Up!", screens[1]);
+        Assert.Contains("text RankName: bronze rank 2", screens[1]);
+        Assert.DoesNotContain("RankUpHeader", screens[2]);
+    }
+
+    [Fact]
+    public void ProgressIsKeptAcrossRestartsAndTheStageCycles()
+    {
+        var game = new GameProcess();
+        string first = game.Run(Lose + ";tap ContinueButton;wait 2;" + Lose + ";screen");
+        string exp = Regex.Match(first.Substring(first.LastIndexOf("state:")), "text RankExp: \\d+\n").Value;
+        string output = game.Run("wait 3;screen;tap StartButton;wait 1;screen");
+        Assert.Contains(exp, output);
+        Assert.Contains("text RankExpRequired: 50", output);
+        Assert.Contains("stage: Stage3", output);
+        Assert.Contains("Evening", output);
+    }
+
+    [Fact]
+    public void RemoteConfigSkipsMatchingBreaksTheFieldAndShowsInterstitials()
+    {
+        var game = new GameProcess();
+        game.RemoteConfig("{\"enable_matching_ui\":\"false\",\"enable_break_field\":\"true\",\"intersticial_sec\":\"0\"}");
+        string output = game.Run("wait 3;tap StartButton;wait 0.5;screen;wait 20;screen");
+        string[] screens = output.Split("state:");
+        Assert.StartsWith(" CountDown", screens[1]);
+        Assert.Matches("stage: Stage1 scale 1.00 parts [0-8],", screens[2]);
+        Assert.Contains("MoPub: ShowInterstitial", game.Run(Lose + ";tap ContinueButton;wait 2"));
+    }
+
+    [Fact]
+    public void SuspendSchedulesTheReengagementNotifications()
+    {
+        string output = new GameProcess().Run("wait 3;suspend;wait 1;resume;wait 1");
+        Assert.Contains("Notification scheduled: Come back!", output);
+        Assert.Equal(3, Count(output, "Notification scheduled: New day"));
+    }
+
+    [Fact]
+    public void DebugKeyZJumpsFromTheCountdownToTheGame()
+    {
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 6.2;screen;key Z;screen");
+        string[] screens = output.Split("state:");
+        Assert.StartsWith(" CountDown", screens[1]);
+        Assert.StartsWith(" Game", screens[2]);
+    }
+
+    [Fact]
+    public void SimulateMovesThePlayerWithoutInput()
+    {
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 12;screen", "--", "simulate");
+        Assert.DoesNotMatch("player Player \\d+: alive at \\(0\\.0, [-\\d.]+, 0\\.0\\)", output);
+        Assert.Matches("player Player \\d+: ", output);
+    }
+
+    [Theory]
+    [InlineData("ja_JP.UTF-8", "text StartButtonText: スタート")]
+    [InlineData("zh_CN.UTF-8", "text StartButtonText: 开始作战")]
+    public void LanguageFollowsLang(string lang, string start)
+    {
+        var game = new GameProcess();
+        game.Env["LANG"] = lang;
+        Assert.Contains(start, game.Run("wait 3;screen"));
+    }
+}
