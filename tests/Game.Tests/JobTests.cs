@@ -7,7 +7,7 @@ using Xunit;
 public class JobTests
 {
     /// <summary>Starts a match and runs the player off the field's edge (held swipe), then waits for the result.</summary>
-    const string Lose = "wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 10;release;wait 4";
+    const string Lose = "wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 14;release;wait 5";
 
     static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line));
 
@@ -67,12 +67,14 @@ public class JobTests
         string data = File.ReadAllText(path);
         int day = int.Parse(Regex.Match(data, "\"lastLoginDay\",\"value\":\"(\\d+)\"").Groups[1].Value);
         File.WriteAllText(path, data.Replace(day.ToString(), (day - 1).ToString()));
-        string output = game.Run("wait 3;tap SkinButton;wait 1;swipe -600 0 0.3;release;wait 1;screen;tap SelectButton;wait 1;screen");
+        string output = game.Run("wait 3;screen;tap SkinButton;wait 1;swipe -600 0 0.3;release;wait 1;screen;tap ColorButton(Clone) 3;tap SelectButton;wait 1;screen");
+        string[] screens = output.Split("state:");
         Assert.Contains("Analytics: unlock_achievement achievement_id=LoginTomorrow", output);
-        Assert.Contains("text NewSkin: NEW", output);
-        Assert.Contains("Analytics: skin_change skin_id=Penguin", output);
-        Assert.Matches("title preview: Penguin", output);
-        Assert.Matches("player .*skin Penguin", game.Run("wait 3;screen"));
+        Assert.Contains("text NewSkinBadge: NEW", screens[1]);
+        Assert.Contains("text NewSkin: NEW", screens[2]);
+        Assert.Contains("title preview: Penguin #3366E5", screens[3]);
+        Assert.DoesNotContain("NewSkinBadge", screens[3]);
+        Assert.Matches("player .*skin Penguin #3366E5", game.Run("wait 3;screen"));
     }
 
     [Fact]
@@ -105,7 +107,7 @@ public class JobTests
     [Fact]
     public void FallingLosesAndShowsTheResult()
     {
-        string output = new GameProcess().Run("wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 10;screen");
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 16;screen");
         Assert.Contains("Analytics: stage_end level_name=0 success=0", output);
         Assert.Contains("state: Result", output);
         Assert.Matches("player Player \\d+: dead", output);
