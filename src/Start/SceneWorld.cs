@@ -64,7 +64,7 @@ public static class SceneWorld
         Renderer(ballPrefab, Color.white);
         Add<Rigidbody>(ballPrefab, "useGravity", false);
         Add<SphereCollider>(ballPrefab, "isTrigger", true);
-        var ball = Add<SnowBall>(ballPrefab, "hitPower", 500f);
+        var ball = Add<SnowBall>(ballPrefab, "hitPower", 1000f);
         var trailPrefab = Engine.Prefab("WheelTrail");
         var trailMaterial = new Material(Color.white) { name = "WheelTrail" };
         Add<TrailRenderer>(trailPrefab, "m_Materials", new[] { trailMaterial });
