@@ -152,7 +152,6 @@ public class BallHolderController : MonoBehaviour
                 if (this.lastBlowPlayer != null)
                     this.lastBlowPlayer.OnKillPlayer?.Invoke(killCount);
                 isDead = true;
-                System.Console.WriteLine($"DBG t={Time.time:F1} dead {PlayerName} by {lastBlowPlayer?.PlayerName}");//DBG
                 OnDead?.Invoke();
             }
         }
@@ -196,7 +195,6 @@ public class BallHolderController : MonoBehaviour
         if(CanShoot())
             return;
 
-        System.Console.WriteLine($"DBG t={Time.time:F1} shoot {PlayerName} size {heldBall?.Size:F2} at {transform.position}");//DBG
         ShootSnowBall();
         MakeSnowBall();
     }

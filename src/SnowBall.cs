@@ -111,7 +111,6 @@ public class SnowBall : MonoBehaviour
         var player = other.GetComponent<BallHolderController>();
         if (player != null && player != holder)
         {
-            System.Console.WriteLine($"DBG t={Time.time:F1} hit {player.PlayerName} by {holder?.PlayerName} size {Size:F2} at {player.transform.position}");//DBG
             player.OnHitBySnowBall(AccelDirection * (Size * hitPower), Size, holder);
             if (holder != null)
             {
@@ -123,7 +122,6 @@ public class SnowBall : MonoBehaviour
         var ball = other.GetComponent<SnowBall>();
         if (ball != null)
         {
-            System.Console.WriteLine($"DBG t={Time.time:F1} ballball {holder?.PlayerName} size {Size:F2}");//DBG
             if (holder != null)
             {
                 holder.HitSnowballToSnowball();

@@ -6,8 +6,9 @@ using Xunit;
 /// <summary>One test per job of the start issue, played through the console of the built start.</summary>
 public class JobTests
 {
-    /// <summary>Starts a match and runs the player off the field's edge (held swipe), then waits for the result.</summary>
-    const string Lose = "wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 14;release;wait 5";
+    /// <summary>Starts a match and runs the player off the field's edge, then waits for the result. Spawns are random and
+    /// hits can push the player back, so the swipe is held 30 s (falls came up to 16 s after it).</summary>
+    const string Lose = "wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 30;release;wait 2";
 
     static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line));
 
@@ -80,12 +81,22 @@ public class JobTests
     [Fact]
     public void FreeLifeSaverLiftsTheFallingPlayerBack()
     {
-        string output = new GameProcess().Run("wait 3;tap LifeSaverButton;wait 1;screen;tap StartButton;wait 9;swipe 0 -600 0.5;wait 7;release;wait 1;screen");
+        // The fall comes at a random time (spawns, hits): a screen every 0.5 s while the swipe is held.
+        string output = new GameProcess().Run("wait 3;tap LifeSaverButton;wait 1;screen;tap StartButton;wait 9;screen;swipe 0 -600 0.5"
+            + string.Concat(Enumerable.Repeat(";wait 0.5;screen", 60)));
         Assert.Contains("Analytics: ad_reward_end ad_key=extend_life", output);
         string[] screens = output.Split("state:");
         Assert.DoesNotContain("button LifeSaverButton", screens[1]);
-        Assert.StartsWith(" Game", screens[2]);
-        Assert.Matches("player Player \\d+: alive .* lives 0", screens[2]);
+        Assert.Matches("player Player \\d+: alive .* lives 1 ", screens[2]);
+        // The arm holds the player (life used), lifts them above the field's centre, and lets them go alive in the game.
+        var player = screens.Skip(3).Select(s => Regex.Match(s, "player Player \\d+: .*").Value).ToList();
+        int arm = player.FindIndex(p => p.Contains("lives 0") && p.EndsWith("rescue arm"));
+        Assert.True(arm >= 0, "the rescue arm catches the fall");
+        Assert.Contains(player.Skip(arm), p => Regex.IsMatch(p, "alive at \\(-?[0-4]\\.\\d, [1-9]\\.\\d, -?[0-4]\\.\\d\\) .* lives 0 "));
+        int free = player.FindIndex(arm, p => !p.EndsWith("rescue arm"));
+        Assert.True(free > arm, "the arm lets the player go");
+        Assert.StartsWith(" Game", screens[3 + free]);
+        Assert.Matches("player Player \\d+: alive .* lives 0 ", screens[3 + free]);
     }
 
     [Fact]
@@ -107,7 +118,7 @@ public class JobTests
     [Fact]
     public void FallingLosesAndShowsTheResult()
     {
-        string output = new GameProcess().Run("wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 16;screen");
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 30;screen");
         Assert.Contains("Analytics: stage_end level_name=0 success=0", output);
         Assert.Contains("state: Result", output);
         Assert.Matches("player Player \\d+: dead", output);
@@ -152,10 +163,14 @@ public class JobTests
     {
         var game = new GameProcess();
         string first = game.Run(Lose + ";tap ContinueButton;wait 2;" + Lose + ";screen");
-        string exp = Regex.Match(first.Substring(first.LastIndexOf("state:")), "text RankExp: \\d+\n").Value;
+        // The places (and so the exp) vary with the spawns: the title must show what the last result showed.
+        string result = first.Substring(first.LastIndexOf("state:"));
+        string exp = Regex.Match(result, "text RankExp: \\d+\n").Value;
+        string required = Regex.Match(result, "text RankExpRequired: \\d+\n").Value;
         string output = game.Run("wait 3;screen;tap StartButton;wait 1;screen");
         Assert.Contains(exp, output);
-        Assert.Contains("text RankExpRequired: 50", output);
+        Assert.Contains(required, output);
+        Assert.DoesNotContain("text RankExpRequired: 10\n", output);
         Assert.Contains("stage: Stage3", output);
         Assert.Contains("Evening", output);
     }
