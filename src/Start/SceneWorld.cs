@@ -94,7 +94,7 @@ public static class SceneWorld
         var stages = new Field[3];
         for (int s = 0; s < stages.Length; s++)
         {
-            float tile = 12f + 2f * s;
+            float tile = 20f + 2f * s;
             var stage = Obj("Stage" + (s + 1), fieldManager.transform);
             var spawns = Obj("SpawnPoints", stage.transform);
             var parts = Obj("Parts", stage.transform);

@@ -12,7 +12,33 @@ public sealed class GameProcess
     public string DataDir { get; } = Directory.CreateTempSubdirectory("game-").FullName;
     public Dictionary<string, string> Env { get; } = new Dictionary<string, string>();
 
+    Process live;
+
     public string Run(string commands, params string[] args)
+    {
+        using var process = Start(args);
+        var error = process.StandardError.ReadToEndAsync();
+        process.StandardInput.Write(commands.Replace(";", "\n") + "\n");
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd();
+        Assert.True(process.WaitForExit(120000), "the game did not quit");
+        return output + error.Result;
+    }
+
+    /// <summary>Plays interactively: sends commands and returns what they print (read up to an unknown command's error).</summary>
+    public string Send(string commands)
+    {
+        live ??= Start();
+        live.StandardInput.Write(commands.Replace(";", "\n") + "\nend\n");
+        var output = new System.Text.StringBuilder();
+        for (string line; (line = live.StandardOutput.ReadLine()) != null && line != "error: unknown command end";)
+        {
+            output.Append(line).Append('\n');
+        }
+        return output.ToString();
+    }
+
+    Process Start(params string[] args)
     {
         var info = new ProcessStartInfo("dotnet")
         {
@@ -33,13 +59,7 @@ public sealed class GameProcess
         {
             info.Environment[pair.Key] = pair.Value;
         }
-        using var process = Process.Start(info);
-        var error = process.StandardError.ReadToEndAsync();
-        process.StandardInput.Write(commands.Replace(";", "\n") + "\n");
-        process.StandardInput.Close();
-        string output = process.StandardOutput.ReadToEnd();
-        Assert.True(process.WaitForExit(120000), "the game did not quit");
-        return output + error.Result;
+        return Process.Start(info);
     }
 
     /// <summary>Writes a remote config file that the next runs fetch.</summary>

@@ -116,6 +116,50 @@ public class JobTests
     }
 
     [Fact]
+    public void WinningShowsTheCrownThenTheResultInFirstPlace()
+    {
+        // Played as a person would, reading the screen: circle near the centre rolling the ball, back off from close
+        // enemies, throw at one 3.5 to 12 away. The AI knocks itself off too; a stuck match is left with debug key X.
+        var game = new GameProcess();
+        game.Send("wait 3");
+        var culture = System.Globalization.CultureInfo.InvariantCulture;
+        string screen = "", output = "";
+        for (int match = 0; match < 30 && !screen.StartsWith("state: Success"); match++)
+        {
+            game.Send("tap LifeSaverButton;wait 1;tap StartButton;wait 9");
+            for (int step = 0; step < 300 && (screen = game.Send("screen")).StartsWith("state: Game"); step++)
+            {
+                float half = 30f * float.Parse(Regex.Match(screen, "stage: \\S+ scale ([\\d.]+)").Groups[1].Value, culture);
+                var players = Regex.Matches(screen, "player .*: (alive|dead) at \\(([-\\d.]+), ([-\\d.]+), ([-\\d.]+)\\) scale [\\d.]+ ball ([\\d.]+)")
+                    .Select(m => m.Groups.Values.Skip(1).Select(g => g.Value == "alive" ? 1f : g.Value == "dead" ? 0f : float.Parse(g.Value, culture)).ToArray()).ToList();
+                float x = players[0][1], z = players[0][3], r = System.MathF.Sqrt(x * x + z * z);
+                var enemy = players.Skip(1).Where(p => p[0] == 1f && p[2] > -0.5f).OrderBy(p => (p[1] - x) * (p[1] - x) + (p[3] - z) * (p[3] - z)).FirstOrDefault();
+                float dx = enemy == null ? 0f : enemy[1] - x, dz = enemy == null ? 0f : enemy[3] - z, d = System.MathF.Sqrt(dx * dx + dz * dz);
+                float want = System.MathF.Max(1.5f, half * 0.3f), k = 2f * (r - want) / want;
+                (float ux, float uz) = enemy != null && d < 3.5f ? (-dx / d - x / half, -dz / d - z / half)
+                    : enemy != null && d < 12f && players[0][4] >= 0.65f ? (dx, dz)
+                    : r < 0.1f ? (1f, 0f) : (-z / r - x / r * k, x / r - z / r * k);
+                float n = System.MathF.Max(1e-3f, System.MathF.Sqrt(ux * ux + uz * uz));
+                bool shoot = enemy != null && d >= 3.5f && d < 12f && players[0][4] >= 0.65f;
+                game.Send(string.Format(culture, "swipe {0:0} {1:0} 0.2", ux / n * 100f, uz / n * 100f) + (shoot ? ";release" : ""));
+            }
+            output = game.Send("release;screen");
+            screen = output.Substring(output.IndexOf("state:"));
+            if (!screen.StartsWith("state: Success"))
+            {
+                game.Send((screen.StartsWith("state: Game") ? "key X" : "wait 2;tap ContinueButton") + ";wait 3;tap OKButton;wait 1");
+            }
+        }
+        Assert.StartsWith("state: Success", screen);
+        Assert.Matches("player Player \\d+: alive .* crown\n", screen);
+        string result = game.Send("wait 3.2;screen");
+        game.Send("quit");
+        Assert.Contains("state: Result", result);
+        Assert.Contains("text Place: 1st", result);
+        Assert.Contains("Analytics: unlock_achievement achievement_id=FirstPlace", output + result);
+    }
+
+    [Fact]
     public void FallingLosesAndShowsTheResult()
     {
         string output = new GameProcess().Run("wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 30;screen");
