@@ -121,6 +121,7 @@ public class JobTests
         // Played as a person would, reading the screen: circle near the centre rolling the ball, back off from close
         // enemies, throw at one 3.5 to 12 away. The AI knocks itself off too; a stuck match is left with debug key X.
         var game = new GameProcess();
+        game.RemoteConfig("{\"play_count_for_first_rate_dialog\": 1}");
         game.Send("wait 3");
         var culture = System.Globalization.CultureInfo.InvariantCulture;
         string screen = "", output = "";
@@ -152,11 +153,14 @@ public class JobTests
         }
         Assert.StartsWith("state: Success", screen);
         Assert.Matches("player Player \\d+: alive .* crown\n", screen);
-        string result = game.Send("wait 3.2;screen");
+        string result = game.Send("wait 3.2;screen"), rated = game.Send("tap RateScore5;wait 1");
         game.Send("quit");
         Assert.Contains("state: Result", result);
         Assert.Contains("text Place: 1st", result);
         Assert.Contains("Analytics: unlock_achievement achievement_id=FirstPlace", output + result);
+        Assert.Contains("text RateText: Like our game?", result);
+        Assert.Contains("Analytics: post_rate_score score=5", rated);
+        Assert.Contains("OpenURL: market://", rated);
     }
 
     [Fact]
