@@ -44,6 +44,7 @@ public class JobTests
         Assert.Contains("text Quality: High", output);
         Assert.Contains("state: Title", output.Substring(output.LastIndexOf("state:")));
         Assert.Contains("text Vibration: OFF", game.Run("wait 3;tap SettingButton;wait 1;screen"));
+        Assert.Equal(0, Count(game.Run(Lose), "Vibrate"));
     }
 
     [Fact]
@@ -168,6 +169,7 @@ public class JobTests
     {
         string output = new GameProcess().Run("wait 3;tap StartButton;wait 9;swipe 0 -600 0.5;wait 30;screen");
         Assert.Contains("Analytics: stage_end level_name=0 success=0", output);
+        Assert.NotEqual(0, Count(output, "Vibrate"));
         Assert.Contains("state: Result", output);
         Assert.Matches("player Player \\d+: dead", output);
     }
@@ -244,12 +246,13 @@ public class JobTests
     }
 
     [Fact]
-    public void DebugKeyZJumpsFromTheCountdownToTheGame()
+    public void DebugKeysZJumpToTheGameAndXToTheTitle()
     {
-        string output = new GameProcess().Run("wait 3;tap StartButton;wait 6.2;screen;key Z;screen");
+        string output = new GameProcess().Run("wait 3;tap SettingButton;key X;screen;tap StartButton;wait 6.2;screen;key Z;screen");
         string[] screens = output.Split("state:");
-        Assert.StartsWith(" CountDown", screens[1]);
-        Assert.StartsWith(" Game", screens[2]);
+        Assert.StartsWith(" Title", screens[1]);
+        Assert.StartsWith(" CountDown", screens[2]);
+        Assert.StartsWith(" Game", screens[3]);
     }
 
     [Fact]
