@@ -154,11 +154,12 @@ public class JobTests
         }
         Assert.StartsWith("state: Success", screen);
         Assert.Matches("player Player \\d+: alive .* crown\n", screen);
-        string result = game.Send("wait 3.2;screen"), rated = game.Send("tap RateScore5;wait 1");
+        string result = game.Send("wait 3.2;screen"), rated = game.Send("tap RateScore5;wait 1;screen");
         game.Send("quit");
         Assert.Contains("state: Result", result);
         Assert.Contains("text Place: 1st", result);
         Assert.Contains("Analytics: unlock_achievement achievement_id=FirstPlace", output + result);
+        Assert.Contains("text Unlocked: New skin!", result + rated);
         Assert.Contains("text RateText: Like our game?", result);
         Assert.Contains("Analytics: post_rate_score score=5", rated);
         Assert.Contains("OpenURL: market://", rated);
