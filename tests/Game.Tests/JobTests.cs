@@ -257,6 +257,14 @@ public class JobTests
     }
 
     [Fact]
+    public void SkinSelectorOptionSelectsOnlyAvailableSkins()
+    {
+        string output = new GameProcess().Run("wait 3;tap SkinThumbnail 2;wait 1;tap SkinThumbnail 1;wait 1", "--skin-selector");
+        Assert.Equal(1, Count(output, "Analytics: skin_change"));
+        Assert.Contains("Analytics: skin_change skin_id=Snowman", output);
+    }
+
+    [Fact]
     public void SimulateMovesThePlayerWithoutInput()
     {
         string output = new GameProcess().Run("wait 3;tap StartButton;wait 12;screen", "--", "simulate");
