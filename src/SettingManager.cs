@@ -71,7 +71,9 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager> {
             store.Save();
         });
 
-        RPRenderQuality.Subscribe((int _) => {
+        RPRenderQuality.Subscribe((int quality) => {
+            store.Set(Keys.renderQuality, quality);
+            store.Save();
         });
 
         // Registration must come before the fetch so the attributed fields in this scene receive

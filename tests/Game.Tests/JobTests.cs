@@ -43,7 +43,9 @@ public class JobTests
         Assert.Contains("text Vibration: OFF", output);
         Assert.Contains("text Quality: High", output);
         Assert.Contains("state: Title", output.Substring(output.LastIndexOf("state:")));
-        Assert.Contains("text Vibration: OFF", game.Run("wait 3;tap SettingButton;wait 1;screen"));
+        string again = game.Run("wait 3;tap SettingButton;wait 1;screen");
+        Assert.Contains("text Vibration: OFF", again);
+        Assert.Contains("text Quality: High", again);
         Assert.Equal(0, Count(game.Run(Lose), "Vibrate"));
     }
 
