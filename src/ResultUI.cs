@@ -70,7 +70,7 @@ public class ResultUI : MonoBehaviour
 
             StartCoroutine(CollectingStarsAnimation());
             ExpText.text = string.Format("+{0}", SingletonMonoBehaviour<ScoreManager>.Instance.currentExp);
-            KillCount.text = string.Format("kill : {0}", SingletonMonoBehaviour<ScoreManager>.Instance.KillPerOneGame);
+            KillCount.text = LangLocalizer.Loc("ingame.killcount", SingletonMonoBehaviour<ScoreManager>.Instance.KillPerOneGame.ToString());
             PlayerKillerName.text = player.lastBlowPlayer != null ? LangLocalizer.Loc("result.killedby", player.lastBlowPlayer.PlayerName) : string.Empty;
         });
 

@@ -35,8 +35,12 @@ public sealed class GameProcess
         {
             output.Append(line).Append('\n');
         }
+        Played += output;
         return output.ToString();
     }
+
+    /// <summary>All that the interactive game has printed so far.</summary>
+    public string Played { get; private set; } = "";
 
     Process Start(params string[] args)
     {
