@@ -161,7 +161,7 @@ public class JobTests
         Assert.Contains("state: Result", result);
         Assert.Contains("text Place: 1st", result);
         Assert.Contains("Analytics: unlock_achievement achievement_id=FirstPlace", game.Played);
-        Assert.Contains("text Unlocked: New skin!", result + rated);
+        Assert.Contains("text Unlocked: New skin!", game.Played);
         Assert.Contains("text RateText: Like our game?", result);
         Assert.Contains("Analytics: post_rate_score score=5", rated);
         Assert.Contains("OpenURL: market://", rated);
