@@ -122,13 +122,13 @@ public class JobTests
     public void WinningShowsTheCrownThenTheResultInFirstPlace()
     {
         // Played as a person would, reading the screen: circle near the centre rolling the ball, back off from close
-        // enemies, throw at one 3.5 to 12 away. The AI knocks itself off too; a stuck match is left with debug key X.
+        // enemies, throw at one 3.5 to 12 away. The AI knocks itself off too; a stalled match is left by running off the field.
         var game = new GameProcess();
         game.RemoteConfig("{\"play_count_for_first_rate_dialog\": 1}");
         game.Send("wait 3");
         var culture = System.Globalization.CultureInfo.InvariantCulture;
         string screen = "", output = "";
-        for (int match = 0; match < 30 && !screen.StartsWith("state: Success"); match++)
+        for (int match = 0; match < 60 && !screen.StartsWith("state: Success"); match++)
         {
             game.Send("tap LifeSaverButton;wait 1;tap StartButton;wait 9");
             for (int step = 0; step < 300 && (screen = game.Send("screen")).StartsWith("state: Game"); step++)
@@ -151,7 +151,7 @@ public class JobTests
             screen = output.Substring(output.IndexOf("state:"));
             if (!screen.StartsWith("state: Success"))
             {
-                game.Send((screen.StartsWith("state: Game") ? "key X" : "wait 2;tap ContinueButton") + ";wait 3;tap OKButton;wait 1");
+                game.Send((screen.StartsWith("state: Game") ? "swipe 0 -600 0.5;wait 30;release;" : "") + "wait 2;tap ContinueButton;wait 3;tap OKButton;wait 1");
             }
         }
         Assert.StartsWith("state: Success", screen);
