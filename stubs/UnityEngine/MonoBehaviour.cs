@@ -18,7 +18,5 @@ namespace UnityEngine
                 routine.done = true;
             }
         }
-
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 }

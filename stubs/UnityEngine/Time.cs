@@ -9,10 +9,6 @@ namespace UnityEngine
 
         public static float deltaTime => Engine.deltaTime;
 
-        public static float unscaledDeltaTime => Engine.FrameTime;
-
-        public static float fixedDeltaTime => Engine.FixedStep;
-
         public static int frameCount => Engine.Frame;
 
         public static float timeScale
