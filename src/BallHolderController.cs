@@ -241,7 +241,7 @@ public class BallHolderController : MonoBehaviour
         Vector3 moveDir = input.Direction;
         // Squaring each axis while keeping its sign softens small stick deflections.
         moveDir.x = Mathf.Abs(moveDir.x) * moveDir.x;
-        moveDir.z = Mathf.Abs(moveDir.z) * moveDir.z;
+        moveDir.y = Mathf.Abs(moveDir.y) * moveDir.y;
 
         if(moveDir.magnitude > 0)
         {

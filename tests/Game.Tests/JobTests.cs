@@ -267,11 +267,14 @@ public class JobTests
     }
 
     [Fact]
-    public void SimulateMovesThePlayerWithoutInput()
+    public void SimulateMovesThePlayerOnTheField()
     {
-        string output = new GameProcess().Run("wait 3;tap StartButton;wait 12;screen", "--", "simulate");
-        Assert.DoesNotMatch("player Player \\d+: alive at \\(0\\.0, [-\\d.]+, 0\\.0\\)", output);
-        Assert.Matches("player Player \\d+: ", output);
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 10;screen;wait 3;screen", "--", "simulate");
+        var at = Regex.Matches(output, "player Player \\d+: alive at \\(([-\\d.]+), ([-\\d.]+), ([-\\d.]+)\\)")
+            .Select(m => m.Groups.Values.Skip(1).Select(g => float.Parse(g.Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+        Assert.Equal(2, at.Length);
+        Assert.All(at, p => Assert.Equal(0f, p[1], 0.05f));
+        Assert.True(System.Math.Abs(at[1][0] - at[0][0]) + System.Math.Abs(at[1][2] - at[0][2]) > 1, "the player barely moved");
     }
 
     [Theory]
