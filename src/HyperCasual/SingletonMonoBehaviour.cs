@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 namespace HyperCasual
@@ -17,7 +16,7 @@ namespace HyperCasual
             {
                 if (instance == null)
                 {
-                    instance = Engine.FindAll<T>(true).FirstOrDefault();
+                    instance = FindObjectOfType<T>(true);
                 }
                 return instance;
             }

@@ -48,11 +48,6 @@ namespace Firebase.Analytics
             collectionEnabled = enabled;
         }
 
-        public static void LogEvent(string name)
-        {
-            LogEvent(name, new Parameter[0]);
-        }
-
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             if (!collectionEnabled)

@@ -16,9 +16,6 @@ public static class MoPubBase
         public enum Status
         {
             Unknown,
-            Denied,
-            DoNotTrack,
-            PotentialWhitelist,
             Consented
         }
     }

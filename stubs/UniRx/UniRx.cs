@@ -10,7 +10,7 @@ namespace UniRx
         public static readonly Unit Default = new Unit();
     }
 
-    public sealed class Subject<T> : IObservable<T>, IObserver<T>
+    public sealed class Subject<T> : IObservable<T>
     {
         private readonly List<IObserver<T>> observers = new List<IObserver<T>>();
 
@@ -19,14 +19,6 @@ namespace UniRx
             foreach (var observer in observers.ToArray())
             {
                 observer.OnNext(value);
-            }
-        }
-
-        public void OnError(Exception error)
-        {
-            foreach (var observer in observers.ToArray())
-            {
-                observer.OnError(error);
             }
         }
 

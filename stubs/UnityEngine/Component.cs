@@ -15,8 +15,6 @@ namespace UnityEngine
             set => go.name = value;
         }
 
-        public string tag => go.tag;
-
         public T GetComponent<T>() => go.GetComponent<T>();
 
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();

@@ -14,8 +14,8 @@ namespace UnityEngine
         public const float FixedStep = 0.02f;
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static double time, unscaledTime;
-        internal static float deltaTime = FrameTime, timeScale = 1f;
+        internal static double time;
+        internal static float deltaTime = FrameTime;
         internal static readonly List<GameObject> roots = new List<GameObject>();
         static double fixedTime;
         static readonly List<MonoBehaviour> awake = new List<MonoBehaviour>();
@@ -38,9 +38,8 @@ namespace UnityEngine
         public static void Step()
         {
             Frame++;
-            deltaTime = FrameTime * timeScale;
+            deltaTime = FrameTime;
             time += deltaTime;
-            unscaledTime += FrameTime;
             Input.BeginFrame();
             List<Action> actions;
             lock (postLock)
@@ -68,7 +67,7 @@ namespace UnityEngine
                 Guard(() => OnFixedStep?.Invoke(FixedStep));
                 Broadcast("FixedUpdate");
             }
-            deltaTime = FrameTime * timeScale;
+            deltaTime = FrameTime;
             Broadcast("Update");
             RunCoroutines(false);
             Guard(() => OnRx?.Invoke());
@@ -147,7 +146,7 @@ namespace UnityEngine
         }
 
         // Scene components (not prefab assets) in hierarchy order; inactive objects only when asked.
-        public static IEnumerable<T> FindAll<T>(bool includeInactive = false) where T : Component
+        public static IEnumerable<T> FindAll<T>(bool includeInactive = false) where T : Object
         {
             var found = new List<T>();
             foreach (var root in roots.ToArray())
@@ -341,7 +340,7 @@ namespace UnityEngine
             }
         }
 
-        // A yield resumes in a later frame: null next frame, WaitForSeconds once scaled time has passed, WaitUntil when
+        // A yield resumes in a later frame: null next frame, WaitForSeconds once its time has passed, WaitUntil when
         // its condition holds (polled once a frame), WaitForEndOfFrame after LateUpdate of the same frame.
         static void RunCoroutines(bool endOfFrame)
         {

@@ -5,8 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None, Return, Escape, Space,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        X, Z
     }
 
     public static class Input

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -73,6 +74,9 @@ namespace UnityEngine
                 Engine.ScheduleDestroy(obj, t);
             }
         }
+
+        // The first scene object of type T, inactive ones only when asked.
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => Engine.FindAll<T>(includeInactive).FirstOrDefault();
 
         public static void DontDestroyOnLoad(Object target)
         {

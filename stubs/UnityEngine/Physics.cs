@@ -7,10 +7,7 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        Impulse
     }
 
     public struct Bounds
@@ -23,17 +20,11 @@ namespace UnityEngine
             min = center - size * 0.5f;
             max = center + size * 0.5f;
         }
-
-        public Vector3 center => (min + max) * 0.5f;
-        public Vector3 size => max - min;
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
-        public Collider collider;
-        public Transform transform => collider.transform;
     }
 
     public class Rigidbody : Component
@@ -66,24 +57,14 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 position
-        {
-            get => transform.position;
-            set => transform.position = value;
-        }
+        public Vector3 position => transform.position;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        // Impulse: velocity += force / mass.
+        public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (m_IsKinematic)
+            if (!m_IsKinematic)
             {
-                return;
-            }
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * (Engine.FixedStep / mass); break;
-                case ForceMode.Acceleration: velocity += force * Engine.FixedStep; break;
-                case ForceMode.Impulse: velocity += force * (1f / mass); break;
-                default: velocity += force; break;
+                velocity += force * (1f / mass);
             }
         }
 
@@ -234,10 +215,10 @@ namespace UnityEngine
                 if (near <= far && near >= 0f && near <= maxDistance && near < best)
                 {
                     best = near;
-                    hitInfo = new RaycastHit { point = origin + dir * near, distance = near, collider = c };
+                    hitInfo = new RaycastHit { point = origin + dir * near };
                 }
             }
-            return hitInfo.collider != null;
+            return best != float.MaxValue;
         }
 
         // One fixed step: gravity, drag and velocity move the free bodies, solid overlaps are pushed

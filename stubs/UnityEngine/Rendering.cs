@@ -65,17 +65,6 @@ namespace UnityEngine
                 }
                 return m_Materials;
             }
-            set
-            {
-                m_Materials = value;
-                instanced = true;
-            }
-        }
-
-        public Material material
-        {
-            get => materials.FirstOrDefault();
-            set => materials = new[] { value };
         }
     }
 

@@ -3,19 +3,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time => (float)Engine.time;
-
-        public static float unscaledTime => (float)Engine.unscaledTime;
+        public static float unscaledTime => (float)Engine.time;
 
         public static float deltaTime => Engine.deltaTime;
-
-        public static int frameCount => Engine.Frame;
-
-        public static float timeScale
-        {
-            get => Engine.timeScale;
-            set => Engine.timeScale = value;
-        }
     }
 
     public static class Screen
