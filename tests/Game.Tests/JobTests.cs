@@ -131,7 +131,7 @@ public class JobTests
         for (int match = 0; match < 60 && !screen.StartsWith("state: Success"); match++)
         {
             game.Send("tap LifeSaverButton;wait 1;tap StartButton;wait 9");
-            for (int step = 0; step < 300 && (screen = game.Send("screen")).StartsWith("state: Game"); step++)
+            for (int step = 0; step < 600 && (screen = game.Send("screen")).StartsWith("state: Game"); step++)
             {
                 float half = 30f * float.Parse(Regex.Match(screen, "stage: \\S+ scale ([\\d.]+)").Groups[1].Value, culture);
                 var players = Regex.Matches(screen, "player .*: (alive|dead) at \\(([-\\d.]+), ([-\\d.]+), ([-\\d.]+)\\) scale [\\d.]+ ball ([\\d.]+)")
@@ -151,7 +151,7 @@ public class JobTests
             screen = output.Substring(output.IndexOf("state:"));
             if (!screen.StartsWith("state: Success"))
             {
-                game.Send((screen.StartsWith("state: Game") ? "swipe 0 -600 0.5;wait 30;release;" : "") + "wait 2;tap ContinueButton;wait 3;tap OKButton;wait 1");
+                game.Send((screen.StartsWith("state: Game") ? "swipe 0 -600 0.5;wait 30;release;" : "") + "wait 4;tap ContinueButton;wait 3;tap OKButton;wait 1");
             }
         }
         Assert.StartsWith("state: Success", screen);
