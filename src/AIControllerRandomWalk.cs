@@ -9,8 +9,8 @@ public class AIControllerRandomWalk
     protected AIInputWrapper input;
     protected float timer;
     protected BallHolderController character;
-    readonly Quaternion leftTurn = Quaternion.Euler(0f, 5f, 0f);
-    Quaternion rightTurn = Quaternion.Euler(0f, -5f, 0f);
+    readonly Quaternion leftTurn = Quaternion.Euler(0f, -5f, 0f);
+    Quaternion rightTurn = Quaternion.Euler(0f, 5f, 0f);
 
     int layerMask;
 

@@ -50,7 +50,7 @@ public class ActivePopup : SingletonMonoBehaviour<ActivePopup> {
 		float distance = 200;
 		// Starts 200 units above rest; it drops in, stays about 2.9 seconds after landing, then
 		// rises back out.
-		transform.localPosition += Vector3.up * distance;
+		transform.localPosition = defPos + Vector3.up * distance;
 		this.transform.DOLocalMoveY(defPos.y, 0.6f).SetEase(Ease.OutBack);
 		this.transform.DOLocalMoveY(defPos.y + distance, 0.6f)
 			.SetEase(Ease.InBack)

@@ -74,7 +74,7 @@ public class BallHolderController : MonoBehaviour
         onGroundConditionLayerMask = LayerMask.GetMask("FieldCollider");
 
         StateManager.CountDown.OnStart
-            .Subscribe(_ => this.Init());
+            .Subscribe(_ => this.Init()).AddTo(this);
 
         // Killer grows by the victim's kill count plus one, times 0.5; a victim with 2 kills adds
         // 1.5 to the killer's scale.
@@ -109,7 +109,7 @@ public class BallHolderController : MonoBehaviour
                     }
                 }
                 catch (Exception ) { }
-            });
+            }).AddTo(this);
 
     }
 
@@ -242,6 +242,7 @@ public class BallHolderController : MonoBehaviour
         // Squaring each axis while keeping its sign softens small stick deflections.
         moveDir.x = Mathf.Abs(moveDir.x) * moveDir.x;
         moveDir.y = Mathf.Abs(moveDir.y) * moveDir.y;
+        moveDir.z = Mathf.Abs(moveDir.z) * moveDir.z;
 
         if(moveDir.magnitude > 0)
         {

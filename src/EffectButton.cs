@@ -23,8 +23,7 @@ public class EffectButton : Button {
 	/// ボタンを押したときの処理
 	/// </summary>
 	public override void OnPointerDown(PointerEventData eventData) {
-		// Calls the base release handler, not the press handler, on press.
-		base.OnPointerUp(eventData);
+		base.OnPointerDown(eventData);
 		Cap.transform.localPosition = CapDownedPos;
 	}
 

@@ -62,11 +62,14 @@ public class Field : MonoBehaviour
         transform.localScale = Vector3.one;
         foreach (var t in BreakableParts)
         {
+            // A fall from the previous round is stopped first, so it cannot move the part again.
+            t.DOKill();
             t.localPosition = Vector3.zero;
             t.localRotation = Quaternion.identity;
             // The renderer's materials are recoloured back to white after a previous break.
             foreach (var mat in t.GetComponent<MeshRenderer>().materials)
             {
+                mat.DOKill();
                 mat.color = Color.white;
             }
         }

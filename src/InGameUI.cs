@@ -90,6 +90,8 @@ public class InGameUI : HyperCasual.SingletonMonoBehaviour<InGameUI>
     // scale up の表示を死ぬたびに行う
     player.OnKillPlayer += (count) =>
     {
+      // The previous kill's rise and delayed hide are stopped first.
+      scaleUpText.transform.DOKill();
       scaleUpText.transform.position = scaleupTextDefPos;
       scaleUpText.gameObject.SetActive(true);
       // Shows count+1, so a count of 2 displays "+3".
@@ -103,7 +105,7 @@ public class InGameUI : HyperCasual.SingletonMonoBehaviour<InGameUI>
         {
           scaleUpText.transform.position = scaleupTextDefPos;
           scaleUpText.gameObject.SetActive(false);
-        });
+        }).SetTarget(scaleUpText.transform);
       });
     };
 

@@ -34,7 +34,7 @@ public static class LangLocalizer
 
     list.Add("title.getlifesaver", new LangSet("Free LifeSaver", "ライフセーバー プレゼント", "获取救生圈"));
     list.Add("title.nickname", new LangSet("nickname", "ニックネーム", "昵称"));
-    list.Add("title.selectskin", new LangSet("Skin", "スキン", ""));
+    list.Add("title.selectskin", new LangSet("Skin", "スキン", "皮肤"));
     list.Add("title.start", new LangSet("START", "スタート", "开始作战"));
 
     list.Add("rankup.title", new LangSet("Rank Up!", "ランクアップ！", "段位升级！"));

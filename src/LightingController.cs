@@ -74,6 +74,7 @@ public class LightingController : SingletonMonoBehaviour<LightingController>
         RenderSettings.ambientLight = setting.Ambient;
         LPWater.SetColor("_SunColor", setting.SunColor);
         LPWater.SetColor("_Color", setting.SeaColor);
+        WheelTrail.color = setting.WheelTrailColor;
 
         // Only the chosen setting's extra objects stay active.
         Day.MiscObjecs.SetActive(setting == Day);

@@ -55,8 +55,17 @@ public class Model : MonoBehaviour
 
         controller.OnJumping += this.CastOffTrail;
         controller.OnLanding += this.ReactiveTrail;
-        controller.OnDead += () => this.returnAllTrail();
+        controller.OnDead += this.returnAllTrail;
         
+        Action<int> widenTrails = _ => {
+            foreach (var item in trails)
+            {
+                // Trails widen with the player's scale after each kill.
+                item.startWidth = trailWidth * controller.transform.localScale.x;
+            }
+        };
+        controller.OnKillPlayer += widenTrails;
+
         // Unsubscribes from the controller when the skin is destroyed so a swapped-out model stops
         // reacting.
         this.gameObject.OnDestroyAsObservable()
@@ -64,19 +73,14 @@ public class Model : MonoBehaviour
             {
                 controller.OnJumping -= this.CastOffTrail;
                 controller.OnLanding -= this.ReactiveTrail;
+                controller.OnDead -= this.returnAllTrail;
+                controller.OnKillPlayer -= widenTrails;
             });
-        
-        controller.OnKillPlayer += _ => {
-            foreach (var item in trails)
-            {
-                // Trails widen with the player's scale after each kill.
-                item.startWidth = trailWidth * controller.transform.localScale.x;
-            }
-        };
 
+        // The previous round's trails went back to the pool when its result ended.
         rxEvent =
             StateManager.CountDown.OnStart
-            .Subscribe(_=> this.SetTrail());
+            .Subscribe(_=> { trails.Clear(); this.SetTrail(); });
     }
 
     private void SetTrail()

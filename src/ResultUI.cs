@@ -248,12 +248,11 @@ public class ResultUI : MonoBehaviour
     /// </summary>
     public void OnClickDoubleExpButton()
     {
-        watchReward = true;
-        // The displayed value is doubled before the ad finishes. Extra exp is granted only in the
-        // ad's success callback.
-        ExpText.text = string.Format("+{0}exp", SingletonMonoBehaviour<ScoreManager>.Instance.currentExp * 2);
+        // The doubled value is shown, and the extra exp granted, only in the ad's success callback.
         SingletonMonoBehaviour<AdController>.Instance.ShowRewardWhenDoubleExp(() =>
         {
+            watchReward = true;
+            ExpText.text = string.Format("+{0}exp", SingletonMonoBehaviour<ScoreManager>.Instance.currentExp * 2);
             SingletonMonoBehaviour<ScoreManager>.Instance.AddExtExp(2);
         }, () => { });
     }

@@ -144,6 +144,9 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager> {
             prevRank = Rank;
             currentExp = CalcExp(KillPerOneGame, playerOrder);
             AddExp(currentExp);
+            // Counted here, once per match, and not in AddExp, which AddExtExp also calls.
+            if(playerOrder == 1)
+                RPTopCount.Value++;
             SaveScore(); // ハイスコア記録
 
             // イベント送信
@@ -261,10 +264,6 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager> {
             lastRank++;
 
         RPRank.Value = lastRank;
-        // Also runs from AddExtExp, so a win in which bonus exp is added counts twice toward
-        // TopCount.
-        if(playerOrder == 1)
-            RPTopCount.Value++;
     }
 
     void SaveScore()

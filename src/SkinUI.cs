@@ -225,14 +225,14 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
     {
         var skinData = skinDataList[currentIndex].skinData;
         var prefab = skinData.SkinPrefab;
-        // The new player instance gets selectedColor, which may be stale for skins that cannot
-        // change colour.
         var instance = Instantiate(prefab);
-        SkinManager.Instance.ChangeSkin(instance, selectedColor);
+        // A skin that cannot change colour keeps its own colour, not the one picked on another page.
+        var color = skinData.CanChangeColor ? selectedColor : instance.GetColor();
+        SkinManager.Instance.ChangeSkin(instance, color);
 
         UpdateSkinUIFromStatus();
 
-        SkinManager.Instance.SelectSkin(skinDataList[currentIndex].skin, selectedColor);
+        SkinManager.Instance.SelectSkin(skinDataList[currentIndex].skin, color);
 
         StateManager.Instance.ShiftTo(StateManager.Title);
     }

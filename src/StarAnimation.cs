@@ -17,11 +17,11 @@ public class StarAnimation : MonoBehaviour
   {
     transform.position = start;
     var offset = UnityEngine.Random.insideUnitCircle * startCircleDistance;
-    transform.DOLocalMove(start + new Vector3(offset.x, offset.y), 0.35f)
+    transform.DOMove(start + new Vector3(offset.x, offset.y), 0.35f)
     .SetEase(Ease.OutExpo)
     .OnComplete(() =>
     {
-      transform.DOLocalMove(goal, 0.25f)
+      transform.DOMove(goal, 0.25f)
       .OnComplete(() =>
       {
          // Raised before Destroy, so handlers can still read this object.

@@ -1,4 +1,4 @@
-// Stand-in for DOTween's shortcuts (DOScale, DOMove, DOFade, DOColor, DOTween.To, DOVirtual.DelayedCall) (headless; see README).
+// Stand-in for DOTween's shortcuts (DOScale, DOMove, DOFade, DOColor, DOKill, DOTween.To, DOVirtual.DelayedCall) (headless; see README).
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -73,6 +73,16 @@ namespace DG.Tweening
                 () => { var c = target.color; return new[] { c.r, c.g, c.b, c.a }; },
                 v => target.color = new Color(v[0], v[1], v[2], v[3]),
                 endValue.r, endValue.g, endValue.b, endValue.a);
+        }
+
+        public static int DOKill(this Component target)
+        {
+            return TweenLoop.Kill(target);
+        }
+
+        public static int DOKill(this Material target)
+        {
+            return TweenLoop.Kill(target);
         }
 
         private static Tweener Vector(Object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration)

@@ -22,8 +22,9 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal bool relative;
         internal TweenCallback onComplete;
-        private readonly Object target;
-        private readonly bool hasTarget;
+        internal Object target;
+        internal bool hasTarget;
+        internal bool killed;
         private readonly float duration;
         private float elapsed;
         private bool started;
@@ -43,7 +44,7 @@ namespace DG.Tweening
         // Advances by dt; false once it has completed or its target is destroyed.
         internal bool Step(float dt)
         {
-            if (hasTarget && target == null)
+            if (killed || hasTarget && target == null)
             {
                 return false;
             }
@@ -132,6 +133,13 @@ namespace DG.Tweening
             t.onComplete = action;
             return t;
         }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target as Object;
+            t.hasTarget = !ReferenceEquals(t.target, null);
+            return t;
+        }
     }
 
     // Robert Penner's easing equations on normalized time (overshoot 1.70158, elastic period 0.3).
@@ -196,6 +204,14 @@ namespace DG.Tweening
         public static void Add(Tween tween)
         {
             tweens.Add(tween);
+        }
+
+        // Kills every live tween of the target; returns how many.
+        public static int Kill(Object target)
+        {
+            var live = tweens.FindAll(t => !t.killed && t.hasTarget && ReferenceEquals(t.target, target));
+            live.ForEach(t => t.killed = true);
+            return live.Count;
         }
 
         private static void Tick()

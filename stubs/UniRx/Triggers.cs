@@ -1,4 +1,4 @@
-// Stand-in for UniRx.Triggers: OnDestroyAsObservable through a small component whose OnDestroy fires it (headless; see README).
+// Stand-in for UniRx.Triggers: OnDestroyAsObservable through a small component whose OnDestroy fires it, and AddTo (headless; see README).
 using System;
 using UnityEngine;
 
@@ -30,6 +30,19 @@ namespace UniRx.Triggers
                 trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
             }
             return trigger.OnDestroyAsObservable();
+        }
+    }
+}
+
+namespace UniRx
+{
+    public static class DisposableExtensions
+    {
+        // Disposed when the component's game object is destroyed.
+        public static T AddTo<T>(this T disposable, Component gameObjectComponent) where T : IDisposable
+        {
+            UniRx.Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(gameObjectComponent.gameObject).Subscribe(_ => disposable.Dispose());
+            return disposable;
         }
     }
 }

@@ -52,6 +52,17 @@ public class ScoreRuleTests : RuleTests
         Assert.Equal(bonus, score.Exp);
     }
 
+    [Fact]
+    public void BonusExpAfterAWinCountsNoFurtherFirstPlace()
+    {
+        KeyValueStore.Get("DefaultKVS").RemoveAll();
+        var score = Make<ScoreManager>();
+        Engine.Set(score, "currentExp", 110);
+        Engine.Set(score, "playerOrder", 1);
+        score.AddExtExp(2f);
+        Assert.Equal(0, score.TopCount);
+    }
+
     [Theory]
     [InlineData(1, "1st")]
     [InlineData(2, "2nd")]
