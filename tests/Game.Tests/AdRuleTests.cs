@@ -57,6 +57,15 @@ public class AdRuleTests : RuleTests
     }
 
     [Fact]
+    public void BannerHidesAndDestroysBeforeItIsMade()
+    {
+        var ads = ScriptableObject.CreateInstance<AdManager>();
+        ads.HideBanner();
+        ads.DestroyBanner();
+        Assert.False(ads.IsBannerShown);
+    }
+
+    [Fact]
     public void UndecidedConsentRefusesAndAsksForIt()
     {
         var consent = Consent("de_DE");

@@ -589,7 +589,7 @@ namespace HyperCasual.Ads
         /// </summary>
         public void HideBanner()
         {
-            (banner as BannerAdContainer).Hide();
+            (banner as BannerAdContainer)?.Hide();
         }
 
         /// <summary>
@@ -597,7 +597,7 @@ namespace HyperCasual.Ads
         /// </summary>
         public void DestroyBanner()
         {
-            (banner as BannerAdContainer).Destroy();
+            (banner as BannerAdContainer)?.Destroy();
         }
 
         void OnBannerLoaded(string adUnitId, float height)
