@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using HyperCasual.Ads;
 using HyperCasual.Analytics;
@@ -25,16 +26,16 @@ public static class Program
 
     public static void Main(string[] args)
     {
-        // The game's texts and numbers do not follow LANG's number format; task continuations (remote config) run on the loop, as on the engine's main thread.
+        // The game's texts and numbers do not follow LANG's number format; the main thread's context posts to the loop, as
+        // on the engine, and task continuations (remote config) run there.
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        new Task(() => Start(args)).RunSynchronously(new LoopScheduler());
+        SynchronizationContext.SetSynchronizationContext(new LoopContext());
+        new Task(() => Start(args)).RunSynchronously(TaskScheduler.FromCurrentSynchronizationContext());
     }
 
-    class LoopScheduler : TaskScheduler
+    class LoopContext : SynchronizationContext
     {
-        protected override void QueueTask(Task task) => Engine.Post(() => TryExecuteTask(task));
-        protected override bool TryExecuteTaskInline(Task task, bool queued) => TryExecuteTask(task);
-        protected override IEnumerable<Task> GetScheduledTasks() => null;
+        public override void Post(SendOrPostCallback d, object state) => Engine.Post(() => d(state));
     }
 
     static void Start(string[] args)

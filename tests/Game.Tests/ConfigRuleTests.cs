@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading;
 using Firebase.RemoteConfig;
 using HyperCasual;
 using HyperCasual.Analytics;
@@ -90,6 +91,40 @@ public class ConfigRuleTests : RuleTests
         FirebaseRemoteConfig.SetDefaults(new Dictionary<string, object> { { key, remote } });
         binding.UpdateValue();
         Assert.Equal(value, field != null ? field.GetValue(bound) : bound.P);
+    }
+
+    [RemoteConfigurable]
+    class MarkedBase : MonoBehaviour
+    {
+        [RemoteConfigValue("rule_base")]
+        int value = 1;
+        public int Value => value;
+    }
+
+    class Marked : MarkedBase
+    {
+    }
+
+    class Loop : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state) => Engine.Post(() => d(state));
+    }
+
+    [Fact]
+    public void SceneMembersAreBoundOnTheLoopAlsoFromABaseClass()
+    {
+        var marked = Make<Marked>();
+        var config = ScriptableObject.CreateInstance<RemoteConfigManager>();
+        config.RegisterRemoteConfigValuesInCurrentScene();
+        FirebaseRemoteConfig.SetDefaults(new Dictionary<string, object> { { "rule_base", "5" } });
+        var context = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new Loop());
+        int thread = 0;
+        var fetch = config.FetchAsyncAndActivateFetched(_ => thread = Environment.CurrentManagedThreadId);
+        SynchronizationContext.SetSynchronizationContext(context);
+        Engine.Run(0.1f);
+        Assert.True(fetch.Wait(1000));
+        Assert.Equal((5, Environment.CurrentManagedThreadId), (marked.Value, thread));
     }
 
     [Fact]

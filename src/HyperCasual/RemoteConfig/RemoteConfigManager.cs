@@ -115,8 +115,14 @@ namespace HyperCasual.RemoteConfig
                 }
                 else
                 {
-                    fields = scriptType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                    properties = scriptType.GetProperties(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                    // Private members of base classes are found only on the class that declares them.
+                    var types = new List<Type>();
+                    for (var type = scriptType; type != null; type = type.BaseType)
+                    {
+                        types.Add(type);
+                    }
+                    fields = types.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)).ToArray();
+                    properties = types.SelectMany(t => t.GetProperties(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)).ToArray();
                     remoteConfigMemberInfoPerType[scriptType] = new RemoteConfigMemberInfoPackage(fields, properties);
                 }
                 foreach (FieldInfo fieldInfo in fields)
@@ -205,7 +211,7 @@ namespace HyperCasual.RemoteConfig
                 {
                     fetched?.Invoke();
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         /// <summary>
@@ -232,12 +238,12 @@ namespace HyperCasual.RemoteConfig
                 // earlier, if anything.
                 if (task.IsCompleted)
                 {
-                    // The continuation may run off the main thread, so setters on Unity components
-                    // are called from there as well.
+                    // The continuation runs on the main thread's context, where setters on Unity
+                    // components may be called.
                     bool changed = ActivateFetched();
                     activated?.Invoke(changed);
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public bool ActivateFetched()
