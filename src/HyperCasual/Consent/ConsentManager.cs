@@ -214,8 +214,8 @@ namespace HyperCasual.Consent
                     CreateDialog();
                     ShowDialogForConsentToJalratec();
                 }
-                else if (AdManager.Exists() && (consent.IsSensitiveRegionForMoPub == Ternary.Undefined)
-                            || (consent.IsSensitiveRegionForMoPub == Ternary.True && consent.ConsentToMoPub == MoPubBase.Consent.Status.Unknown))
+                else if (AdManager.Exists() && ((consent.IsSensitiveRegionForMoPub == Ternary.Undefined)
+                            || (consent.IsSensitiveRegionForMoPub == Ternary.True && consent.ConsentToMoPub == MoPubBase.Consent.Status.Unknown)))
                 {
                     //広告準備用にダミーレイヤーを表示
                     CreateDialog();
@@ -435,8 +435,8 @@ namespace HyperCasual.Consent
         }
 
         /// <summary>
-        /// Single exit point of initialization. It removes the overlay and the AdMobConsent object,
-        /// then marks the manager initialized so later Init calls return early.
+        /// Single exit point of initialization. It removes the overlay, the AdMobConsent object and
+        /// the MoPub handlers, then marks the manager initialized so later Init calls return early.
         /// </summary>
         private void HideAll()
         {
@@ -452,6 +452,11 @@ namespace HyperCasual.Consent
                 Destroy(admob.gameObject);
                 admob = null;
             }
+            MoPubManager.OnSdkInitalizedEvent -= OnSdkInitialized;
+            MoPubManager.OnConsentDialogLoadedEvent -= OnConsentDialogLoaded;
+            MoPubManager.OnConsentDialogFailedEvent -= OnConsentDialogFailed;
+            MoPubManager.OnConsentDialogShownEvent -= OnConsentDialogShown;
+            MoPubManager.OnConsentStatusChangedEvent -= OnConsentStatusChanged;
             isInitializing = false;
             IsInitialized = true;
         }
@@ -486,6 +491,7 @@ namespace HyperCasual.Consent
         public void Reset()
         {
             ResetConsentData();
+            IsInitialized = false;
             Init();
         }
     }
