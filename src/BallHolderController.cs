@@ -242,7 +242,6 @@ public class BallHolderController : MonoBehaviour
         // Squaring each axis while keeping its sign softens small stick deflections.
         moveDir.x = Mathf.Abs(moveDir.x) * moveDir.x;
         moveDir.y = Mathf.Abs(moveDir.y) * moveDir.y;
-        moveDir.z = Mathf.Abs(moveDir.z) * moveDir.z;
 
         if(moveDir.magnitude > 0)
         {

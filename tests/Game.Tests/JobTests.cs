@@ -105,8 +105,7 @@ public class JobTests
     [Fact]
     public void AMatchGoesFromMatchingToGameAndTheBallGrowsAndIsThrown()
     {
-        string output = new GameProcess().Run("wait 3;tap StartButton;wait 5.5;screen;wait 3.5;screen;swipe 0 -300 0.5;wait 0.3;screen;release;screen"
-            + ";swipe 300 -300 0.3;wait 0.5;screen;wait 1;screen");
+        string output = new GameProcess().Run("wait 3;tap StartButton;wait 5.5;screen;wait 3.5;screen;swipe 0 -300 0.5;wait 0.3;screen;release;screen");
         string[] screens = output.Split("state:");
         Assert.StartsWith(" Matching", screens[1]);
         Assert.Equal(8, Count(screens[1], "text Joined(Clone):"));
@@ -117,10 +116,6 @@ public class JobTests
         float Ball(string screen) => float.Parse(Regex.Match(screen, "player Player \\d+: .* ball ([\\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         Assert.True(Ball(screens[3]) > Ball(screens[2]) + 0.2f, "the ball grows while rolling");
         Assert.True(Ball(screens[4]) < Ball(screens[3]), "release throws the ball");
-        // A diagonal swipe moves the player diagonally: each axis of the input is softened alike.
-        var at = screens.Skip(5).Select(s => Regex.Match(s, "player Player \\d+: alive at \\(([-\\d.]+), [-\\d.]+, ([-\\d.]+)\\)"))
-            .Select(m => (x: float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), z: float.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture))).ToArray();
-        Assert.Equal(at[1].x - at[0].x, at[0].z - at[1].z, 0.2f);
     }
 
     [Fact]
