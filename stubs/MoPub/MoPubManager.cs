@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class MoPubManager
 {
-    public static event Action<string> OnSdkInitalizedEvent;
+    public static event Action<string> OnSdkInitializedEvent;
     public static event Action OnConsentDialogLoadedEvent;
     public static event Action<string> OnConsentDialogFailedEvent;
     public static event Action OnConsentDialogShownEvent;
@@ -36,7 +36,7 @@ public static class MoPubManager
     // What the native side would report; each answer comes on the next frame.
     internal static void EmitSdkInitialized(string adUnitId)
     {
-        Engine.Post(() => OnSdkInitalizedEvent?.Invoke(adUnitId));
+        Engine.Post(() => OnSdkInitializedEvent?.Invoke(adUnitId));
     }
 
     internal static void EmitConsentDialogLoaded()

@@ -328,7 +328,7 @@ namespace HyperCasual.Consent
             admob.SetAdConsent(isConsentedToJalratec);
 
             // MoPubを初期化
-            MoPubManager.OnSdkInitalizedEvent += OnSdkInitialized;
+            MoPubManager.OnSdkInitializedEvent += OnSdkInitialized;
             MoPubManager.OnConsentDialogLoadedEvent += OnConsentDialogLoaded;
             MoPubManager.OnConsentDialogFailedEvent += OnConsentDialogFailed;
             MoPubManager.OnConsentDialogShownEvent += OnConsentDialogShown;
@@ -452,7 +452,7 @@ namespace HyperCasual.Consent
                 Destroy(admob.gameObject);
                 admob = null;
             }
-            MoPubManager.OnSdkInitalizedEvent -= OnSdkInitialized;
+            MoPubManager.OnSdkInitializedEvent -= OnSdkInitialized;
             MoPubManager.OnConsentDialogLoadedEvent -= OnConsentDialogLoaded;
             MoPubManager.OnConsentDialogFailedEvent -= OnConsentDialogFailed;
             MoPubManager.OnConsentDialogShownEvent -= OnConsentDialogShown;
