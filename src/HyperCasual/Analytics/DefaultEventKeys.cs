@@ -19,10 +19,6 @@ namespace HyperCasual.Analytics
             public static string CompleteTutorial { get { return FirebaseAnalytics.EventTutorialComplete; } }
             public static string PostScore { get { return FirebaseAnalytics.EventPostScore; } }
 
-            /// <summary>
-            /// The keys below repeat these strings as literals instead of referring to these
-            /// constants, so renaming a constant here does not change what a key sends.
-            /// </summary>
             public const string PostBestScore = "post_best_score";
             public const string PostRateScore = "post_rate_score";
             public static string UnlockAchievement { get { return FirebaseAnalytics.EventUnlockAchievement; } }
@@ -68,7 +64,7 @@ namespace HyperCasual.Analytics
         /// event name carries two parameter layouts.
         /// </summary>
         public static readonly EventKey<int, string, int> PostScoreKey = new EventKey<int, string, int>(EventName.PostScore, ParameterName.Score, ParameterName.ScoreGroup, ParameterName.ContinueCount);
-        public static readonly EventKey<int> PostBestScoreKey = new EventKey<int>("post_best_score", ParameterName.Score);
+        public static readonly EventKey<int> PostBestScoreKey = new EventKey<int>(EventName.PostBestScore, ParameterName.Score);
         /// <summary>
         /// Built on first access so that MainParamIndex can be set after construction. It shares
         /// its event name with UnlockAchievementKey.
@@ -91,40 +87,37 @@ namespace HyperCasual.Analytics
 
         public static readonly EventKey<string> UnlockAchievementKey = new EventKey<string>(EventName.UnlockAchievement, ParameterName.AchievementId);
 
-        public static readonly EventKey<int> PostRateScoreKey = new EventKey<int>("post_rate_score", ParameterName.Score);
+        public static readonly EventKey<int> PostRateScoreKey = new EventKey<int>(EventName.PostRateScore, ParameterName.Score);
 
         /// <summary>
         /// The stage keys are built on first access rather than at type initialisation.
         /// </summary>
         private static EventKey<string> startStageKey;
-        public static EventKey<string> StartStageKey { get { if (startStageKey == null) { startStageKey = new EventKey<string>("stage_start", ParameterName.StageName); } return startStageKey; } }
+        public static EventKey<string> StartStageKey { get { if (startStageKey == null) { startStageKey = new EventKey<string>(EventName.StartStage, ParameterName.StageName); } return startStageKey; } }
 
         private static EventKey<string, bool> endStageKey;
-        public static EventKey<string, bool> EndStageKey { get { if (endStageKey == null) { endStageKey = new EventKey<string, bool>("stage_end", ParameterName.StageName, ParameterName.Success); } return endStageKey; } }
+        public static EventKey<string, bool> EndStageKey { get { if (endStageKey == null) { endStageKey = new EventKey<string, bool>(EventName.EndStage, ParameterName.StageName, ParameterName.Success); } return endStageKey; } }
 
         private static EventKey<string> firstStartStageKey;
-        public static EventKey<string> FirstStartStageKey { get { if (firstStartStageKey == null) { firstStartStageKey = new EventKey<string>("stage_first_start", ParameterName.StageName); } return firstStartStageKey; } }
+        public static EventKey<string> FirstStartStageKey { get { if (firstStartStageKey == null) { firstStartStageKey = new EventKey<string>(EventName.StartStageFirst, ParameterName.StageName); } return firstStartStageKey; } }
 
         private static EventKey<string, int> firstClearStageKey;
-        public static EventKey<string, int> FirstClearStageKey { get { if (firstClearStageKey == null) { firstClearStageKey = new EventKey<string, int>("stage_first_end", ParameterName.StageName, ParameterName.FailureCountBeforeClear); } return firstClearStageKey; } }
+        public static EventKey<string, int> FirstClearStageKey { get { if (firstClearStageKey == null) { firstClearStageKey = new EventKey<string, int>(EventName.ClearStageFirst, ParameterName.StageName, ParameterName.FailureCountBeforeClear); } return firstClearStageKey; } }
 
         private static EventKey<string, long, int> postStageScoreKey;
         public static EventKey<string, long, int> PostStageScoreKey { get { if (postStageScoreKey == null) { postStageScoreKey = new EventKey<string, long, int>(EventName.PostScore, ParameterName.StageName, ParameterName.Score, ParameterName.ContinueCount); } return postStageScoreKey; } }
 
 
-        /// <summary>
-        /// The literal "ad_key" equals ParameterName.AdKey but does not refer to it.
-        /// </summary>
-        public static readonly EventKey<string> StartInterstitialAdKey = new EventKey<string>("ad_interstitial_start", "ad_key");
-        public static readonly EventKey<string> ClickInterstitialAdKey = new EventKey<string>("ad_interstitial_click", "ad_key");
-        public static readonly EventKey<string> EndInterstitialAdKey = new EventKey<string>("ad_interstitial_end", "ad_key");
-        public static readonly EventKey<string> StartRewardAdKey = new EventKey<string>("ad_reward_start", "ad_key");
-        public static readonly EventKey<string> ClickRewardAdKey = new EventKey<string>("ad_reward_click", "ad_key");
-        public static readonly EventKey<string, bool> EndRewardAdKey = new EventKey<string, bool>("ad_reward_end", "ad_key", "ad_watch_all");
-        public static readonly EventKey<string> ShowBannerKey = new EventKey<string>("ad_banner_show", "ad_key");
-        public static readonly EventKey<string> ClickBannerKey = new EventKey<string>("ad_banner_click", "ad_key");
+        public static readonly EventKey<string> StartInterstitialAdKey = new EventKey<string>(EventName.StartInterstitialAd, ParameterName.AdKey);
+        public static readonly EventKey<string> ClickInterstitialAdKey = new EventKey<string>(EventName.ClickInterstitialAd, ParameterName.AdKey);
+        public static readonly EventKey<string> EndInterstitialAdKey = new EventKey<string>(EventName.EndInterstitialAd, ParameterName.AdKey);
+        public static readonly EventKey<string> StartRewardAdKey = new EventKey<string>(EventName.StartRewardAd, ParameterName.AdKey);
+        public static readonly EventKey<string> ClickRewardAdKey = new EventKey<string>(EventName.ClickRewardAd, ParameterName.AdKey);
+        public static readonly EventKey<string, bool> EndRewardAdKey = new EventKey<string, bool>(EventName.EndRewardAd, ParameterName.AdKey, ParameterName.AdWatchAll);
+        public static readonly EventKey<string> ShowBannerKey = new EventKey<string>(EventName.ShowBanner, ParameterName.AdKey);
+        public static readonly EventKey<string> ClickBannerKey = new EventKey<string>(EventName.ClickBanner, ParameterName.AdKey);
 
-        public static readonly EventKey<string> ChangeSkinKey = new EventKey<string>("skin_change", "skin_id");
+        public static readonly EventKey<string> ChangeSkinKey = new EventKey<string>(EventName.ChangeSkin, ParameterName.SkinId);
 
         /// <summary>
         /// The key is lower-cased and then cleaned, so "Max-Hit" gives "post_ext_max_hit".
@@ -133,7 +126,7 @@ namespace HyperCasual.Analytics
         /// </summary>
         public static EventKey<int> CreateExtKey(string key) // 拡張パラメータ
         {
-            return new EventKey<int>(string.Format("post_ext_{0}", key.ToLower()), "value");
+            return new EventKey<int>(string.Format("post_ext_{0}", key.ToLower()), ParameterName.Value);
         }
 
         /// <summary>
@@ -142,7 +135,7 @@ namespace HyperCasual.Analytics
         /// </summary>
         public static EventKey<int> CreateExtBestKey(string key)
         {
-            return new EventKey<int>(string.Format("post_ext_{0}_best", key.ToLower()), "value");
+            return new EventKey<int>(string.Format("post_ext_{0}_best", key.ToLower()), ParameterName.Value);
         }
     }
 }
