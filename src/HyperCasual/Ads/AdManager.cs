@@ -411,12 +411,12 @@ namespace HyperCasual.Ads
             if (useBanner)
             {
                 banner = new BannerAdContainer(ids.BannerId);
-                (banner as BannerAdContainer).Init();
+                banner.Init();
             }
             if (useInterstitial)
             {
                 interstitial = new InterstitialAdContainer(ids.InterstitialId);
-                (interstitial as InterstitialAdContainer).Init();
+                interstitial.Init();
 
                 // load interstitial
 
@@ -429,7 +429,7 @@ namespace HyperCasual.Ads
             if (useRewardBasedVideo)
             {
                 rewardBasedVideo = new RewardedVideoAdContainer(ids.RewardedVideoId);
-                (rewardBasedVideo as RewardedVideoAdContainer).Init();
+                rewardBasedVideo.Init();
 
                 // load Reward Based Video
 
@@ -761,7 +761,7 @@ namespace HyperCasual.Ads
             interstitialKey = key;
 
             onSuccessInterstitial = onSuccess;
-            (interstitial as InterstitialAdContainer).Show();
+            interstitial.Show();
 #endif
         }
 
@@ -787,7 +787,7 @@ namespace HyperCasual.Ads
                     SingletonMonoBehaviour<ApplicationStatusDetector>.Instance.DoAfterSeconds(intervalToRerequest.ToTotalSeconds(), ()
                         =>
                         {
-                            (interstitial as InterstitialAdContainer).Load();
+                            interstitial.Load();
                         });
                 });
 #endif
@@ -855,7 +855,7 @@ namespace HyperCasual.Ads
                     SingletonMonoBehaviour<ApplicationStatusDetector>.Instance.DoAfterSeconds(intervalToRerequest.ToTotalSeconds(), ()
                         =>
                         {
-                            (interstitial as InterstitialAdContainer).Load();
+                            interstitial.Load();
                         });
                 });
 #endif
@@ -963,7 +963,7 @@ namespace HyperCasual.Ads
 
             onSuccessRewardBasedVideo = onSuccess;
             onFailureRewardBasedVideo = onFailure;
-            (rewardBasedVideo as RewardedVideoAdContainer).Show();
+            rewardBasedVideo.Show();
 #endif
         }
 
@@ -989,7 +989,7 @@ namespace HyperCasual.Ads
                     SingletonMonoBehaviour<ApplicationStatusDetector>.Instance.DoAfterSeconds(intervalToRerequest.ToTotalSeconds(), ()
                         =>
                         {
-                            (rewardBasedVideo as RewardedVideoAdContainer).Load();
+                            rewardBasedVideo.Load();
                         });
                 });
 #endif
@@ -1087,7 +1087,7 @@ namespace HyperCasual.Ads
                     SingletonMonoBehaviour<ApplicationStatusDetector>.Instance.DoAfterSeconds(intervalToRerequest.ToTotalSeconds(), ()
                         =>
                         {
-                            (rewardBasedVideo as RewardedVideoAdContainer).Load();
+                            rewardBasedVideo.Load();
                         });
                 });
 #endif
