@@ -103,17 +103,17 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
 
                 skinDataList.Add(new SkinUIData
                 {
-                    achievement     = (skin.Achievement as AchievementWrapper)?.NewAchievement,
+                    achievement     = skin.Achievement?.NewAchievement,
                     skinUiInstance  = skinUiInstance,
                     skin            = skin,
-                    skinData        = skin.Obj as SkinData,
+                    skinData        = skinData,
                     newSkinIcon     = skinSelector.transform.GetChild(0).gameObject,
                 });
             }
         }
         // Compared by reference; a selected skin that was skipped or missing falls back to the
         // first page.
-        currentIndex = skinDataList.FindIndex(d => (object)d.skin == (object)selectedSkin);
+        currentIndex = skinDataList.FindIndex(d => d.skin == selectedSkin);
         if (currentIndex < 0 || skinDataList.Count <= currentIndex)
         {
             currentIndex = 0;
@@ -239,7 +239,6 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
     public SkinUIData GetSkinFromAchievement(AchievementSystem.Achievement achievement)
     {
         // Returns null when no skin is tied to the achievement; compared by reference.
-        var index = skinDataList.FirstOrDefault(data => (object)data.achievement == (object)achievement);
-        return index;
+        return skinDataList.FirstOrDefault(data => data.achievement == achievement);
     }
 }
