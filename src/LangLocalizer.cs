@@ -16,60 +16,59 @@ public static class LangLocalizer
     langMap = new();
     CurrentLanguage = GetLang();
 
-    var list = langMap;
     // Add throws on a duplicate id. That would fail the static constructor and make every later
     // use of this class throw.
-    list.Add("common.title", new LangSet("Snowball.io", "Snowball.io", "雪球大作战"));
-    list.Add("common.lifesaver", new LangSet("LifeSaver", "ライフセーバー", "救生圈"));
-    list.Add("common.exp", new LangSet("Exp", "Exp", "Exp"));
+    langMap.Add("common.title", new LangSet("Snowball.io", "Snowball.io", "雪球大作战"));
+    langMap.Add("common.lifesaver", new LangSet("LifeSaver", "ライフセーバー", "救生圈"));
+    langMap.Add("common.exp", new LangSet("Exp", "Exp", "Exp"));
     // {0} is filled from the first argument passed to Loc.
-    list.Add("common.rank", new LangSet("{0} rank", "{0}ランク", "{0}段位"));
-    list.Add("common.rank.bronze", new LangSet("bronze", "ブロンズ", "青铜"));
-    list.Add("common.rank.silver", new LangSet("silver", "シルバー", "白银"));
-    list.Add("common.rank.gold", new LangSet("gold", "ゴールド", "黄金"));
-    list.Add("common.rank.diamond", new LangSet("diamond", "ダイヤモンド", "钻石"));
-    list.Add("common.rank.expert", new LangSet("expert", "エキスパート", "大师"));
-    list.Add("common.rank.master", new LangSet("master", "マスター", "宗师"));
-    list.Add("common.rank.legend", new LangSet("legend", "レジェンド", "传说"));
+    langMap.Add("common.rank", new LangSet("{0} rank", "{0}ランク", "{0}段位"));
+    langMap.Add("common.rank.bronze", new LangSet("bronze", "ブロンズ", "青铜"));
+    langMap.Add("common.rank.silver", new LangSet("silver", "シルバー", "白银"));
+    langMap.Add("common.rank.gold", new LangSet("gold", "ゴールド", "黄金"));
+    langMap.Add("common.rank.diamond", new LangSet("diamond", "ダイヤモンド", "钻石"));
+    langMap.Add("common.rank.expert", new LangSet("expert", "エキスパート", "大师"));
+    langMap.Add("common.rank.master", new LangSet("master", "マスター", "宗师"));
+    langMap.Add("common.rank.legend", new LangSet("legend", "レジェンド", "传说"));
 
-    list.Add("title.getlifesaver", new LangSet("Free LifeSaver", "ライフセーバー プレゼント", "获取救生圈"));
-    list.Add("title.nickname", new LangSet("nickname", "ニックネーム", "昵称"));
-    list.Add("title.selectskin", new LangSet("Skin", "スキン", "皮肤"));
-    list.Add("title.start", new LangSet("START", "スタート", "开始作战"));
+    langMap.Add("title.getlifesaver", new LangSet("Free LifeSaver", "ライフセーバー プレゼント", "获取救生圈"));
+    langMap.Add("title.nickname", new LangSet("nickname", "ニックネーム", "昵称"));
+    langMap.Add("title.selectskin", new LangSet("Skin", "スキン", "皮肤"));
+    langMap.Add("title.start", new LangSet("START", "スタート", "开始作战"));
 
-    list.Add("rankup.title", new LangSet("Rank Up!", "ランクアップ！", "段位升级！"));
-    list.Add("rankup.ok", new LangSet("Great!", "OK", "继续"));
+    langMap.Add("rankup.title", new LangSet("Rank Up!", "ランクアップ！", "段位升级！"));
+    langMap.Add("rankup.ok", new LangSet("Great!", "OK", "继续"));
 
-    list.Add("skin.select", new LangSet("SELECT", "これにする", "选择"));
-    list.Add("skin.logintomorrow", new LangSet("Play again tomorrow", "明日またきてね", "明天登录游戏"));
-    list.Add("skin.logincontinue", new LangSet("Play {0} consecutive days", "{0}日間連続プレイする", "连续玩{0}天"));
-    list.Add("skin.firstplace", new LangSet("Get the first place", "１位になる", "赢下一局"));
-    list.Add("skin.firstplaceNtimes", new LangSet("Get the first place 50 times", "５０回１位になる", "拿下50次第一"));
-    list.Add("skin.killperonegame", new LangSet("Beat more than N players in one round", "１試合中に敵をN回倒す", "一局内拿下N次击杀"));
-    list.Add("skin.killtotalN", new LangSet("Kill {0} players in total", "敵を合計{0}体倒す", "获得{0}次击杀"));
-    list.Add("skin.snowballNtimesbigger", new LangSet("Make a snowball {0} times bigger than yourself", "自分より{0}倍大きい雪玉をつくる", "造一个比自己大{0}倍的雪球"));
-    list.Add("skin.achieverank", new LangSet("Achieve {0} rank", "{0}ランクになる", "达到{0}段位"));
+    langMap.Add("skin.select", new LangSet("SELECT", "これにする", "选择"));
+    langMap.Add("skin.logintomorrow", new LangSet("Play again tomorrow", "明日またきてね", "明天登录游戏"));
+    langMap.Add("skin.logincontinue", new LangSet("Play {0} consecutive days", "{0}日間連続プレイする", "连续玩{0}天"));
+    langMap.Add("skin.firstplace", new LangSet("Get the first place", "１位になる", "赢下一局"));
+    langMap.Add("skin.firstplaceNtimes", new LangSet("Get the first place 50 times", "５０回１位になる", "拿下50次第一"));
+    langMap.Add("skin.killperonegame", new LangSet("Beat more than N players in one round", "１試合中に敵をN回倒す", "一局内拿下N次击杀"));
+    langMap.Add("skin.killtotalN", new LangSet("Kill {0} players in total", "敵を合計{0}体倒す", "获得{0}次击杀"));
+    langMap.Add("skin.snowballNtimesbigger", new LangSet("Make a snowball {0} times bigger than yourself", "自分より{0}倍大きい雪玉をつくる", "造一个比自己大{0}倍的雪球"));
+    langMap.Add("skin.achieverank", new LangSet("Achieve {0} rank", "{0}ランクになる", "达到{0}段位"));
 
-    list.Add("matching.title", new LangSet("Matching...", "Matching...", "匹配中..."));
-    list.Add("matching.joined", new LangSet("{0} joined.", "{0}が参加", "{0}加入游戏"));
+    langMap.Add("matching.title", new LangSet("Matching...", "Matching...", "匹配中..."));
+    langMap.Add("matching.joined", new LangSet("{0} joined.", "{0}が参加", "{0}加入游戏"));
 
-    list.Add("countdown.ready", new LangSet("Ready?", "Ready?", "Ready?"));
-    list.Add("countdown.go", new LangSet("Go!", "Go!", "Go!"));
+    langMap.Add("countdown.ready", new LangSet("Ready?", "Ready?", "Ready?"));
+    langMap.Add("countdown.go", new LangSet("Go!", "Go!", "Go!"));
 
-    list.Add("ingame.killcount", new LangSet("kill : {0}", "kill : {0}", "{0}杀"));
+    langMap.Add("ingame.killcount", new LangSet("kill : {0}", "kill : {0}", "{0}杀"));
 
-    list.Add("success.victory", new LangSet("Victory!", "Victory!", "Victory!"));
-    list.Add("result.continue", new LangSet("Next Game", "つづける", "再来一局"));
-    list.Add("result.freeroulette", new LangSet("Free Prize!", "プレゼントを受け取る", "获得奖励！"));
-    list.Add("result.killedby", new LangSet("killed by {0}", "{0}にやられた！", "被{0}击杀了"));
+    langMap.Add("success.victory", new LangSet("Victory!", "Victory!", "Victory!"));
+    langMap.Add("result.continue", new LangSet("Next Game", "つづける", "再来一局"));
+    langMap.Add("result.freeroulette", new LangSet("Free Prize!", "プレゼントを受け取る", "获得奖励！"));
+    langMap.Add("result.killedby", new LangSet("killed by {0}", "{0}にやられた！", "被{0}击杀了"));
 
-    list.Add("roulette.startspin", new LangSet("Spin!", "まわす", "转一下"));
-    list.Add("roulette.respin", new LangSet("Spin Again!", "もういちど！", "再转一下"));
-    list.Add("roulette.nothanks", new LangSet("No Thanks", "もうやめる", "返回"));
+    langMap.Add("roulette.startspin", new LangSet("Spin!", "まわす", "转一下"));
+    langMap.Add("roulette.respin", new LangSet("Spin Again!", "もういちど！", "再转一下"));
+    langMap.Add("roulette.nothanks", new LangSet("No Thanks", "もうやめる", "返回"));
 
-    list.Add("rate.question", new LangSet("Like our game?", "気に入りましたか？", "是否喜欢我们的游戏"));
-    list.Add("rate.pleaserate", new LangSet("Please rate us.", "よろしければ評価をお願いします！", "请给我们评价"));
-    list.Add("rate.pleasetellus", new LangSet("Please tell us what you didn't like:", "気に入らなかった点を教えてください：", "请告诉我们不足之处"));
+    langMap.Add("rate.question", new LangSet("Like our game?", "気に入りましたか？", "是否喜欢我们的游戏"));
+    langMap.Add("rate.pleaserate", new LangSet("Please rate us.", "よろしければ評価をお願いします！", "请给我们评价"));
+    langMap.Add("rate.pleasetellus", new LangSet("Please tell us what you didn't like:", "気に入らなかった点を教えてください：", "请告诉我们不足之处"));
 
   }
 

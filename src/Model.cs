@@ -98,7 +98,6 @@ public class Model : MonoBehaviour
 
     private void CastOffTrail(Vector3 blowDir)
     {
-        var buff = new List<TrailRenderer>();
         foreach (var item in trails)
         {
             // Detached trails fade out over 6 and are replaced with fresh ones when knocked into

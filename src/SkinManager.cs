@@ -53,9 +53,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager> {
 
         //キャラクターのプレハブを取得　※スキンデータから
 
-        var skin = Instantiate(skinData.SkinPrefab);
-
-        return skin;
+        return Instantiate(skinData.SkinPrefab);
     }
 
     public Color GetColorByIndex(int idx)
@@ -68,9 +66,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager> {
     public Color GetSelectedColor(Color defColor)
     {
         if (!kvs.Value.HasKey("selectedColor")) return defColor;
-        var color = kvs.Value.Get<Color>("selectedColor");
-
-        return color;
+        return kvs.Value.Get<Color>("selectedColor");
     }
 
     public void SelectSkin(HyperCasual.User.Skin skin, Color color)
@@ -112,7 +108,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager> {
             yield return new WaitForSeconds(0.3f);
         }
 
-        Model NewModel = Instantiate(model, TitleSkinViewer, false);
+        Instantiate(model, TitleSkinViewer, false);
 
         // Y grows over 1.3 s with an elastic ease while X and Z settle in 0.7 s, giving a springy
         // stretch.

@@ -96,8 +96,7 @@ public class StateManager : SingletonMonoBehaviour<StateManager>
         /// </summary>
         public void ShiftTo(State next)
         {
-            bool can = CanShiftTo(next);
-            if (!can) return;
+            if (!CanShiftTo(next)) return;
 
             // End fires before current moves, so OnEnd handlers still see the old state as
             // current.
