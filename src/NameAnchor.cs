@@ -39,11 +39,10 @@ public class NameAnchor : MonoBehaviour {
 			return ;
 		}
 
-		Vector3 worldPos = transform.position;
-		worldPos = RectTransformUtility.WorldToScreenPoint(Camera, Target.position);
+		Vector3 screenPos = RectTransformUtility.WorldToScreenPoint(Camera, Target.position);
 		// The label sits above the player, offset 110 pixels times the player's vertical scale.
-		worldPos.y += 110f * Target.localScale.y;
-		transform.position = worldPos;
+		screenPos.y += 110f * Target.localScale.y;
+		transform.position = screenPos;
 	}
 
 	/// <summary>

@@ -85,8 +85,7 @@ namespace HyperCasual.RemoteConfig
         /// </summary>
         public void RegisterRemoteConfigValuesInCurrentScene()
         {
-            var rootGameObjects = SceneManager.GetActiveScene();
-            RegisterRemoteConfigValuesInScene(rootGameObjects);
+            RegisterRemoteConfigValuesInScene(SceneManager.GetActiveScene());
         }
 
         private void RegisterRemoteConfigValuesInScene(Scene scene)
