@@ -71,16 +71,16 @@ public class CameraState : MonoBehaviour
         {
             // Follows whoever last hit the player. If that one is already dead, the camera stays
             // where it stopped.
-            var players = Player.lastBlowPlayer;
-            if (isKillCamMode && players != null)
+            var lastBlowPlayer = Player.lastBlowPlayer;
+            if (isKillCamMode && lastBlowPlayer != null)
             {
-                if (players.isDead)
+                if (lastBlowPlayer.isDead)
                     return;
                 this.cameraRig.enabled = true;
-                this.cameraRig.ChangeTarget(players.transform);
+                this.cameraRig.ChangeTarget(lastBlowPlayer.transform);
                 // A handler is added on every result, and each one turns the rig off when its
                 // target dies.
-                players.OnDead += () => this.cameraRig.enabled = false;
+                lastBlowPlayer.OnDead += () => this.cameraRig.enabled = false;
             }
         });
     }

@@ -115,11 +115,11 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController> {
         nowPlayerCount = PlayerNum;
     }
 
-    void SetEnemies(int playerNum)
+    void SetEnemies(int enemyCount)
     {
         // Shuffling the whole array before indexing by slot gives distinct random names.
         nameList = nameList.OrderBy(i => Guid.NewGuid()).ToArray();
-        for (int i = 0; i < playerNum; i++)
+        for (int i = 0; i < enemyCount; i++)
         {
             CreateEnemy(i);
         }
@@ -150,10 +150,10 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController> {
 
     void InitEnemiesTransform()
     {
-        var fSP = SingletonMonoBehaviour<FieldManager>.Instance.currentField.SpawnPoints;
+        var spawnPoints = SingletonMonoBehaviour<FieldManager>.Instance.currentField.SpawnPoints;
         // Spawn points are shuffled each match; with more enemies than points, the modulo reuses
         // them in the same order.
-        fSP = fSP.OrderBy(_ => Guid.NewGuid()).ToArray();
+        spawnPoints = spawnPoints.OrderBy(_ => Guid.NewGuid()).ToArray();
 
         var i = 0;
         foreach (var enemy in ActiveEnemies)
@@ -162,7 +162,7 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController> {
             // do not overlap.
             var fieldPos = UnityEngine.Random.insideUnitCircle * 4;
 
-            Vector3 position = fSP[i++ % fSP.Length].position + new Vector3(fieldPos.x, 0, fieldPos.y);
+            Vector3 position = spawnPoints[i++ % spawnPoints.Length].position + new Vector3(fieldPos.x, 0, fieldPos.y);
             // Height is forced to 0 regardless of the spawn point height.
             position.y = 0;
 
@@ -180,8 +180,8 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController> {
 
     void DeletePlayers()
     {
-        foreach (var player in ActiveEnemies)
-            player.Destroy();
+        foreach (var enemy in ActiveEnemies)
+            enemy.Destroy();
         ActiveEnemies.Clear();
     }
 

@@ -62,9 +62,9 @@ public class MatchingUI : MonoBehaviour
     });
   }
 
-  private void InitUI(int enemyNum)
+  private void InitUI(int playerNum)
   {
-    for (int i = 0; i < enemyNum; i++)
+    for (int i = 0; i < playerNum; i++)
     {
       var playerUI = Instantiate(this.matchingPlayerObj, this.matchingPlayersBase);
       var playerName = Instantiate(this.joinedPlayerNameText, this.joinedPlayerNameBase);

@@ -186,12 +186,12 @@ public class ResultUI : MonoBehaviour
         var goalPos = SingletonMonoBehaviour<RankGauge>.Instance.transform.localPosition;
         // One star is spawned here, so the extra count is exp minus one, capped at 30. For
         // example, 50 exp gives 30 extra stars and 1 exp gives 0.
-        var num = Mathf.Clamp(SingletonMonoBehaviour<ScoreManager>.Instance.currentExp - 1, 0, 30);
+        var extraStarCount = Mathf.Clamp(SingletonMonoBehaviour<ScoreManager>.Instance.currentExp - 1, 0, 30);
         animation.PlayLocal(startPos, goalPos);
         // Only the first star refreshes the gauge. The extra stars are decorative.
         animation.OnComplete += () => SingletonMonoBehaviour<RankGauge>.Instance.OnUpdateView(SingletonMonoBehaviour<ScoreManager>.Instance.Exp);
 
-        StartCoroutine(AddExternalStar(num, startPos, goalPos));
+        StartCoroutine(AddExternalStar(extraStarCount, startPos, goalPos));
     }
 
     IEnumerator AddExternalStar(int count, Vector3 start, Vector3 goal)
