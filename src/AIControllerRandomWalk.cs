@@ -58,49 +58,48 @@ public class AIControllerRandomWalk
         var normalized = this.input.Direction.normalized;
         // Probes start 2 units ahead along the movement, raised 0.5 units.
         var pos = this.input.transform.position + Vector3.up * 0.5f + normalized * 2f;
-        var down = pos + Vector3.down;
 
         // Three short rays probe the field layer: one further ahead and one on each side.
-        bool isBackGround = Physics.Raycast(pos + normalized * 3, Vector3.down, out hit, 1f, layerMask);
-        bool isBackRight = Physics.Raycast(pos - this.input.transform.right * 3, Vector3.down, out hit, 1f, layerMask);
-        bool isForwardRight = Physics.Raycast(pos + this.input.transform.right * 3, Vector3.down, out hit, 1f, layerMask);
+        bool isGroundAhead = Physics.Raycast(pos + normalized * 3, Vector3.down, out hit, 1f, layerMask);
+        bool isGroundLeft = Physics.Raycast(pos - this.input.transform.right * 3, Vector3.down, out hit, 1f, layerMask);
+        bool isGroundRight = Physics.Raycast(pos + this.input.transform.right * 3, Vector3.down, out hit, 1f, layerMask);
         // No ground near, so it probes 5 units further with 10-unit rays.
-        if (!isBackGround && !isBackRight && !isForwardRight)
+        if (!isGroundAhead && !isGroundLeft && !isGroundRight)
         {
             pos += normalized * 5f;
 
-            bool isBackGround2 = Physics.Raycast(pos + normalized * 3, Vector3.down, out hit, 10f, layerMask);
-            bool isBackRight2 = Physics.Raycast(pos - this.input.transform.right * 6, Vector3.down, out hit, 10f, layerMask);
-            bool isForwardRight2 = Physics.Raycast(pos + this.input.transform.right * 6, Vector3.down, out hit, 10f, layerMask);
+            bool isGroundAhead2 = Physics.Raycast(pos + normalized * 3, Vector3.down, out hit, 10f, layerMask);
+            bool isGroundLeft2 = Physics.Raycast(pos - this.input.transform.right * 6, Vector3.down, out hit, 10f, layerMask);
+            bool isGroundRight2 = Physics.Raycast(pos + this.input.transform.right * 6, Vector3.down, out hit, 10f, layerMask);
 
-            if (!isBackGround2 && !isBackRight2 && !isForwardRight2)
+            if (!isGroundAhead2 && !isGroundLeft2 && !isGroundRight2)
             {
                 // No ground further out either, so it turns 90 degrees.
                 this.input.Direction = Quaternion.Euler(0f, 90f, 0f) * this.input.Direction;
             }
-            else if (isBackRight2 ^ isForwardRight2)
+            else if (isGroundLeft2 ^ isGroundRight2)
             {
                 // Ground on only one side, so it turns 5 degrees toward it.
-                if (isBackRight2)
+                if (isGroundLeft2)
                     this.input.Direction = leftTurn * this.input.Direction;
-                if (isForwardRight2)
+                if (isGroundRight2)
                     this.input.Direction = rightTurn * this.input.Direction;
             }
         }
         else
         {
-            if (!isBackGround)
+            if (!isGroundAhead)
             {
                 // No ground ahead, so it rotates 90 degrees left or right at random. Resetting the
                 // timer delays the next decision by a full interval.
-                bool random = Random.value < 0.5f;
-                this.input.Direction = new Vector3(1 * (random ? -1 : 1) * input.Direction.z, input.Direction.y, input.Direction.x * (random ? +1 : -1));
+                bool turnLeft = Random.value < 0.5f;
+                this.input.Direction = new Vector3(1 * (turnLeft ? -1 : 1) * input.Direction.z, input.Direction.y, input.Direction.x * (turnLeft ? +1 : -1));
                 timer = 0;
             }
             // When exactly one side has ground, it turns 5 degrees per frame toward that side.
-            if (isBackRight ^ isForwardRight)
+            if (isGroundLeft ^ isGroundRight)
             {
-                if (!isBackRight)
+                if (!isGroundLeft)
                 {
                     this.input.Direction = rightTurn * this.input.Direction;
                 }
@@ -124,8 +123,8 @@ public class AIControllerRandomWalk
         if (snowBall == null)
             return;
         // Shoots once the ball is bigger than a random size between 1 and 2.5.
-        bool notYetTopSize = (snowBall.Size > Random.Range(1f, 2.5f));
-        if (notYetTopSize)
+        bool isBigEnough = (snowBall.Size > Random.Range(1f, 2.5f));
+        if (isBigEnough)
         {
             character.Shoot();
         }
