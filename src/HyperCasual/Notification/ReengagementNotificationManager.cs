@@ -258,7 +258,6 @@ namespace HyperCasual.Notification
                     return true;
                 }
 
-                const char RepeatSplitter = 'x';
                 // Lowercased first, so "1X3" splits like "1x3". split[0] is the interval and
                 // split[1] the count.
                 var split = repeat.ToLower().Split(RepeatSplitter);
