@@ -71,7 +71,7 @@ public class CountDownUI : MonoBehaviour
     StateManager.Game.OnStart.Delay(TimeSpan.FromSeconds(1))
     .Subscribe(_ =>
     {
-      GoText.gameObject.SetActive(false);
+      GoText.SetActive(false);
       this.gameObject.SetActive(false);
     });
 

@@ -42,7 +42,7 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge> {
 		int prevTotal = ((this.rank - 1 >= 0) ? ScoreManager.totalRequireExp[this.rank - 1] : 0);
 		int nowExp = (int)currentExp - prevTotal;
 		// E.g. totals 100, 250 at rank 1 with 175 exp: 75 of 150, a half-full gauge.
-		float rate = (float)nowExp / (float)(nowRequre - prevTotal);
+		float rate = (float)nowExp / (nowRequre - prevTotal);
 
 		this.nowExpText.text = nowExp.ToString();
 		this.requreExpText.text = (nowRequre - prevTotal).ToString();
