@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class Field : MonoBehaviour
 {
-    #region Phase1
+    #region Spawn points
     [SerializeField]
     Transform SpawnPointParent = null;
     public Transform[] SpawnPoints
@@ -33,7 +33,7 @@ public class Field : MonoBehaviour
     Transform[] spawnPoints;
     #endregion
 
-    #region Phase2
+    #region Shrinking and breaking
     [SerializeField]
     Transform BreakablePartParent = null;
     List<Transform> BreakableParts = new List<Transform>();
