@@ -260,13 +260,13 @@ namespace HyperCasual.Analytics
             // non-ASCII letters are dropped.
             for (int i = 0; i < 26; i++)
             {
-                char c1 = (char)('a' + i);
-                char c2 = (char)('A' + i);
-                validChars.Add(c1);
-                validChars.Add(c2);
+                char lower = (char)('a' + i);
+                char upper = (char)('A' + i);
+                validChars.Add(lower);
+                validChars.Add(upper);
             }
-            var sp = "1234567890_";
-            foreach (var c in sp)
+            var digitsAndUnderscore = "1234567890_";
+            foreach (var c in digitsAndUnderscore)
             {
                 validChars.Add(c);
             }
